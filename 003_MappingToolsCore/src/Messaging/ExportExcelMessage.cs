@@ -1,0 +1,15 @@
+using System;
+using CommunityToolkit.Mvvm.Messaging.Messages;
+using MappingTools.Core.Models;
+
+namespace MappingTools.Core.Messaging;
+
+/// <summary>
+/// Value pairs the database with the job to export.
+/// </summary>
+public class ExportExcelMessage : ValueChangedMessage<Tuple<OpenDatabase, OpenJob>>
+{
+    public ExportExcelMessage(Tuple<OpenDatabase, OpenJob> value) : base(value)
+    {
+    }
+}
