@@ -75,7 +75,7 @@ namespace MappingTools.Services
                     // A new NumberFormatInfo starts with invariant settings, so '.' is the decimal
                     // separator unless changed.
                     var numberFormatInfo = new NumberFormatInfo();
-                    if (decimalSeparatorUnit != DecimalSeparatorUnit.Automatic)
+                    if (decimalSeparatorUnit != DecimalSeparatorUnit.Auto)
                     {
                         // Every unit other than Comma maps to '.'.
                         numberFormatInfo.NumberDecimalSeparator = decimalSeparatorUnit == DecimalSeparatorUnit.Comma ? "," : ".";
@@ -133,7 +133,7 @@ namespace MappingTools.Services
                     var dataCultureInfo = ResolveDataCulture(data_strarray, cultureInfo, filename);
 
                     metaData.Date = dateTimeBuffer;
-                    metaData.DeviceType = DeviceType.ZDR6020;
+                    metaData.DeviceType = DeviceType.Zdr6020;
                     metaData.Region = GetMetaValue(data_strarray, 3);
                     metaData.Street = GetMetaValue(data_strarray, 4);
                     // Direction is true only when the trimmed value is exactly "0". Empty or any

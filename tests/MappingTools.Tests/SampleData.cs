@@ -1,0 +1,122 @@
+using System.Xml.Serialization;
+using Dapper;
+using MappingTools.Domain;
+using Microsoft.Data.Sqlite;
+
+namespace MappingTools.Tests;
+
+/// <summary>
+/// Builds sample measurement files: .zsdf databases from the shipped schema, .zmdf files through
+/// the Domain's own XML classes.
+/// </summary>
+public static class SampleData
+{
+    public static readonly DateTime JobDate = new(2024, 5, 3, 10, 0, 0);
+
+    /// <summary>
+    /// A ZRM database with the given jobs, each with one measurement set of the given number of
+    /// measurements; each measurement has geometries 1 and 2.
+    /// </summary>
+    public static SampleZsdf CreateZsdf(string fileName, string deviceType, int measurementsPerJob, params string[] jobNames)
+    {
+        var sample = new SampleZsdf(fileName);
+        using var connection = new SqliteConnection($"Data Source={fileName};Pooling=False");
+        connection.Open();
+        connection.Execute(System.IO.File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "schema.sql")));
+        connection.Execute("INSERT INTO [DataBaseVersionInfo] (Version) VALUES (@Version)", new { Version = "1.2" });
+        connection.Execute("INSERT INTO [Info] (InfoID, Date, Name, DeviceType, DeviceFriendlyName) VALUES (@InfoID, @Date, @Name, @DeviceType, @Name)",
+            new { InfoID = "SN" + deviceType, Date = JobDate, Name = deviceType + " device", DeviceType = deviceType });
+        connection.Execute("INSERT INTO [GeometryInfo] (GeometryID, Friendlyname, ValueUnit) VALUES (1, 'RL', 'mcd'), (2, 'Qd', 'mcd')");
+
+        foreach (string jobName in jobNames)
+        {
+            var job = new Job { JobId = Guid.NewGuid(), Name = jobName, PlannedDateTime = JobDate };
+            connection.Execute("INSERT INTO [Job] (JobId, Name, PlannedDateTime) VALUES (@JobId, @Name, @PlannedDateTime)", job);
+            var set = new MeasurementSet { JobID = job.JobId, InfoID = "SN" + deviceType, LastMeasurementNumber = measurementsPerJob };
+            connection.Execute("INSERT INTO [MeasurementSet] (MeasurementSetID, JobID, InfoID, LastMeasurementNumber) VALUES (@MeasurementSetID, @JobID, @InfoID, @LastMeasurementNumber)", set);
+            var info = new MeasurementSetInfo { MeasurementSetID = set.MeasurementSetID, Location = "Town", Street = "Main street" };
+            connection.Execute("INSERT INTO [MeasurementSetInfo] (MeasurementSetInfoID, MeasurementSetID, Location, Street) VALUES (@MeasurementSetInfoID, @MeasurementSetID, @Location, @Street)", info);
+            sample.Jobs.Add(job);
+            sample.Sets.Add(set);
+
+            for (int number = 1; number <= measurementsPerJob; number++)
+            {
+                var measurement = new Measurement
+                {
+                    MeasurementSetID = set.MeasurementSetID,
+                    MeasurementNumber = number,
+                    DateTime = JobDate.AddMinutes(number),
+                    GPSLat = 48.1 + number / 1000d,
+                    GPSLong = 11.5 + number / 1000d,
+                    GPSIsValid = true,
+                    AirTemperature = 20 + number,
+                    Picture = $"picture{number}.jpg"
+                };
+                connection.Execute("INSERT INTO [Measurement] (MeasurementID, MeasurementSetID, MeasurementNumber, DateTime, GPSLat, GPSLong, GPSIsValid, AirTemperature, Picture) VALUES (@MeasurementID, @MeasurementSetID, @MeasurementNumber, @DateTime, @GPSLat, @GPSLong, @GPSIsValid, @AirTemperature, @Picture)", measurement);
+                for (int geometry = 1; geometry <= 2; geometry++)
+                {
+                    connection.Execute("INSERT INTO [Geometry] (GeometryID, MeasurementID, Value, Valid) VALUES (@GeometryID, @MeasurementID, @Value, 1)",
+                        new { GeometryID = geometry, measurement.MeasurementID, Value = 100d * geometry + number });
+                }
+
+                sample.Measurements.Add(measurement);
+            }
+        }
+
+        return sample;
+    }
+
+    /// <summary>
+    /// A ZDR file with one run of the given RL values at positions 0, 10, 20 ... metres.
+    /// </summary>
+    public static ZMFD CreateZmdf(string fileName, params double[] rlValues)
+    {
+        var zmdf = new ZMFD
+        {
+            Version = "2.0",
+            MeasurementRun = new ZMDFMeasurementRun
+            {
+                Device = "ZDR6020",
+                Header = new ZMDFHeader
+                {
+                    SerialNumber = "ZDR-0042",
+                    DeviceName = "ZDR 6020",
+                    DateValue = JobDate,
+                    Name = "Run A",
+                    Region = "North",
+                    Street = "B12",
+                    Interval = 10
+                }
+            }
+        };
+        for (int i = 0; i < rlValues.Length; i++)
+        {
+            zmdf.MeasurementRun.Measurements.Add(new ZMDFMeasurement
+            {
+                Position = i * 10,
+                DateValue = JobDate.AddSeconds(i),
+                Speed = 50,
+                RLValues = new ZMDFMeasurementRlValues { RL = rlValues[i], RLMin = rlValues[i] - 5, RLMax = rlValues[i] + 5 },
+                StartPosition = new ZMDFMeasurementLatLng { Lat = 48.1 + i / 1000d, Lng = 11.5 },
+                EndPosition = new ZMDFMeasurementLatLng { Lat = 48.1 + (i + 1) / 1000d, Lng = 11.5 }
+            });
+        }
+
+        using var stream = System.IO.File.Create(fileName);
+        new XmlSerializer(typeof(ZMFD)).Serialize(stream, zmdf);
+        return zmdf;
+    }
+}
+
+public class SampleZsdf
+{
+    public SampleZsdf(string fileName)
+    {
+        FileName = fileName;
+    }
+
+    public string FileName { get; }
+    public List<Job> Jobs { get; } = new();
+    public List<MeasurementSet> Sets { get; } = new();
+    public List<Measurement> Measurements { get; } = new();
+}
