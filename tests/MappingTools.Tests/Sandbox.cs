@@ -29,6 +29,7 @@ public class Sandbox : IDisposable
 
         var services = new ServiceCollection();
         services.AddLogging();
+        services.AddSingleton<ISettingsService, InMemorySettingsService>();
         services.AddSingleton<IDatabaseProvider, DatabaseProvider>();
         services.AddSingleton<IDataBaseProviderZdr, DataBaseProviderZdr>();
         services.AddSingleton<IDatabaseInfoService, DatabaseInfoService>();
@@ -36,6 +37,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IOpenDatabaseService, OpenDatabaseService>();
         services.AddSingleton<IGeometryInfoService, GeometryInfoService>();
         services.AddSingleton<IImportZdrService, ImportZdrService>();
+        services.AddSingleton<IProfileService, ProfileService>();
         Provider = services.BuildServiceProvider();
     }
 
