@@ -13,7 +13,7 @@ namespace MappingTools.Tests;
 /// </summary>
 public class Sandbox : IDisposable
 {
-    private static readonly string Base = Path.Combine(Path.GetTempPath(), "MappingTools.Tests");
+    private static readonly string Base = Path.Combine(Path.GetTempPath(), "mappingtools-tests");
 
     public string Root { get; }
     public ServiceProvider Provider { get; }
