@@ -33,7 +33,7 @@ public class DatabaseProviderTests : IDisposable
 
         var geometries = await provider.GetGeometriesAsync(measurements[2].MeasurementID);
         Assert.Equal(new[] { 103d, 203d }, geometries.Select(g => g.Value));
-        Assert.Equal("Qd", (await provider.GetGeometryInfoAsync(2)).Friendlyname);
+        Assert.Equal("Qd", (await provider.GetGeometryInfoAsync(1)).Friendlyname);
 
         provider.CloseDatabase();
         Assert.False(provider.IsOpen());

@@ -14,8 +14,8 @@ public static class SampleData
     public static readonly DateTime JobDate = new(2024, 5, 3, 10, 0, 0);
 
     /// <summary>
-    /// A ZRM database with the given jobs, each with one measurement set of the given number of
-    /// measurements; each measurement has geometries 1 and 2.
+    /// A ZRM (or ZRS) database with the given jobs, each with one measurement set of the given
+    /// number of measurements; each measurement has geometries 0 and 1 (the app's first two slots).
     /// </summary>
     public static SampleZsdf CreateZsdf(string fileName, string deviceType, int measurementsPerJob, params string[] jobNames)
     {
@@ -26,7 +26,7 @@ public static class SampleData
         connection.Execute("INSERT INTO [DataBaseVersionInfo] (Version) VALUES (@Version)", new { Version = "1.2" });
         connection.Execute("INSERT INTO [Info] (InfoID, Date, Name, DeviceType, DeviceFriendlyName) VALUES (@InfoID, @Date, @Name, @DeviceType, @Name)",
             new { InfoID = "SN" + deviceType, Date = JobDate, Name = deviceType + " device", DeviceType = deviceType });
-        connection.Execute("INSERT INTO [GeometryInfo] (GeometryID, Friendlyname, ValueUnit) VALUES (1, 'RL', 'mcd'), (2, 'Qd', 'mcd')");
+        connection.Execute("INSERT INTO [GeometryInfo] (GeometryID, Friendlyname, ValueUnit) VALUES (0, 'RL', 'mcd'), (1, 'Qd', 'mcd')");
 
         foreach (string jobName in jobNames)
         {
@@ -50,13 +50,14 @@ public static class SampleData
                     GPSLong = 11.5 + number / 1000d,
                     GPSIsValid = true,
                     AirTemperature = 20 + number,
-                    Picture = $"picture{number}.jpg"
+                    Picture = $"picture{number}.jpg",
+                    Color = "white"
                 };
-                connection.Execute("INSERT INTO [Measurement] (MeasurementID, MeasurementSetID, MeasurementNumber, DateTime, GPSLat, GPSLong, GPSIsValid, AirTemperature, Picture) VALUES (@MeasurementID, @MeasurementSetID, @MeasurementNumber, @DateTime, @GPSLat, @GPSLong, @GPSIsValid, @AirTemperature, @Picture)", measurement);
-                for (int geometry = 1; geometry <= 2; geometry++)
+                connection.Execute("INSERT INTO [Measurement] (MeasurementID, MeasurementSetID, MeasurementNumber, DateTime, GPSLat, GPSLong, GPSIsValid, AirTemperature, Picture, Color) VALUES (@MeasurementID, @MeasurementSetID, @MeasurementNumber, @DateTime, @GPSLat, @GPSLong, @GPSIsValid, @AirTemperature, @Picture, @Color)", measurement);
+                for (int geometry = 0; geometry <= 1; geometry++)
                 {
                     connection.Execute("INSERT INTO [Geometry] (GeometryID, MeasurementID, Value, Valid) VALUES (@GeometryID, @MeasurementID, @Value, 1)",
-                        new { GeometryID = geometry, measurement.MeasurementID, Value = 100d * geometry + number });
+                        new { GeometryID = geometry, measurement.MeasurementID, Value = 100d * (geometry + 1) + number });
                 }
 
                 sample.Measurements.Add(measurement);

@@ -34,6 +34,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IDataBaseProviderZdr, DataBaseProviderZdr>();
         services.AddSingleton<IDatabaseInfoService, DatabaseInfoService>();
         services.AddSingleton<IJobService, JobService>();
+        services.AddSingleton<IMeasurementService, MeasurementService>();
         services.AddSingleton<IOpenDatabaseService, OpenDatabaseService>();
         services.AddSingleton<IGeometryInfoService, GeometryInfoService>();
         services.AddSingleton<IImportZdrService, ImportZdrService>();
