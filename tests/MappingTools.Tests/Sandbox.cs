@@ -23,6 +23,8 @@ public class Sandbox : IDisposable
         Root = Path.Combine(Base, Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(Root, "tmp"));
         Directory.CreateDirectory(Path.Combine(Root, "data"));
+        // GetFolderPath gives an empty path for a roaming folder that does not exist.
+        Directory.CreateDirectory(Path.Combine(Root, "config"));
         Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(Root, "tmp"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
         Environment.SetEnvironmentVariable("HOME", Path.Combine(Root, "home"));
@@ -39,6 +41,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IGeometryInfoService, GeometryInfoService>();
         services.AddSingleton<IImportZdrService, ImportZdrService>();
         services.AddSingleton<IProfileService, ProfileService>();
+        services.AddSingleton<IReportExportService, ReportExportService>();
         Provider = services.BuildServiceProvider();
     }
 
