@@ -211,7 +211,7 @@ namespace MappingTools.Services
             using var document = new PdfDocument();
             document.Info.Title = header?.Name ?? selectedJob.Name;
 
-            var (page, gfx) = AddPage(document, pageOrientationPortrait);
+            var (page, gfx) = AddPage(document, pageOrientationPortrait, null);
             var width = page.Width.Point - 2 * Margin;
             var y = Margin;
 
@@ -251,7 +251,7 @@ namespace MappingTools.Services
                     var scale = Math.Min(width / map.PointWidth, page.Height.Point * 0.45 / map.PointHeight);
                     if (y + map.PointHeight * scale > page.Height.Point - Margin)
                     {
-                        (page, gfx) = AddPage(document, pageOrientationPortrait);
+                        (page, gfx) = AddPage(document, pageOrientationPortrait, gfx);
                         y = Margin;
                     }
 
@@ -289,7 +289,7 @@ namespace MappingTools.Services
 
                 if (y + RowHeight * 2 > page.Height.Point - Margin)
                 {
-                    (page, gfx) = AddPage(document, pageOrientationPortrait);
+                    (page, gfx) = AddPage(document, pageOrientationPortrait, gfx);
                     y = Margin;
                 }
 
@@ -300,12 +300,12 @@ namespace MappingTools.Services
                     // Each new page repeats the heading row.
                     if (y + RowHeight > page.Height.Point - Margin)
                     {
-                        (page, gfx) = AddPage(document, pageOrientationPortrait);
+                        (page, gfx) = AddPage(document, pageOrientationPortrait, gfx);
                         y = Margin;
                         DrawRow(headings, tableBoldFont, true);
                     }
 
-                    DrawRow(columns.Select(c => GetCellValue(c.Key, measurement, numberFormat)).ToList(), tableFont, false);
+                    DrawRow(columns.Select(c => GetCellValue(c.Key, measurement, distanceUnit, numberFormat)).ToList(), tableFont, false);
                 }
             }
 
@@ -347,8 +347,12 @@ namespace MappingTools.Services
             }
         }
 
-        private static (PdfPage, XGraphics) AddPage(PdfDocument document, bool portrait)
+        /// <summary>
+        /// The drawing of the page before is closed first.
+        /// </summary>
+        private static (PdfPage, XGraphics) AddPage(PdfDocument document, bool portrait, XGraphics? previous)
         {
+            previous?.Dispose();
             var page = document.AddPage();
             page.Size = PageSize.A4;
             page.Orientation = portrait ? PageOrientation.Portrait : PageOrientation.Landscape;
@@ -408,8 +412,8 @@ namespace MappingTools.Services
             if (meta.Street) yield return ("Street", header?.Street ?? string.Empty);
             if (meta.Direction) yield return ("Direction", header?.Direction == true ? "1" : "0");
             // The header keeps start position and interval in metres.
-            if (meta.StartPosition) yield return ($"Start position ({unit})", ConvertDistance(header?.PositionOffset ?? 0, distanceUnit).ToString("F3", numberFormat));
-            if (meta.Interval) yield return ($"Interval ({unit})", ConvertDistance(header?.Interval ?? 0, distanceUnit).ToString("F3", numberFormat));
+            if (meta.StartPosition) yield return ($"Start position ({unit})", FormatDistance(header?.PositionOffset ?? 0, distanceUnit, numberFormat));
+            if (meta.Interval) yield return ($"Interval ({unit})", FormatDistance(header?.Interval ?? 0, distanceUnit, numberFormat));
             if (meta.Line) yield return ("Line", header?.Line ?? string.Empty);
             if (meta.Side) yield return ("Side", header?.Side ?? string.Empty);
             if (meta.Driver) yield return ("Driver", header?.Driver ?? string.Empty);
@@ -424,13 +428,12 @@ namespace MappingTools.Services
             {
                 var positions = measurements.Where(m => m.Position.HasValue).Select(m => m.Position!.Value).ToList();
                 var totalLength = positions.Count > 0 ? positions.Max() - positions.Min() : 0;
-                yield return ($"Total length ({unit})", totalLength.ToString("F3", numberFormat));
+                yield return ($"Total length ({unit})", FormatDistance(totalLength, distanceUnit, numberFormat));
             }
 
             if (meta.MeasuredDistance)
             {
-                var measuredDistance = ConvertDistance(reported.Count * (header?.Interval ?? 0), distanceUnit);
-                yield return ($"Measured distance ({unit})", measuredDistance.ToString("F3", numberFormat));
+                yield return ($"Measured distance ({unit})", FormatDistance(reported.Count * (header?.Interval ?? 0), distanceUnit, numberFormat));
             }
 
             if (meta.OverallAverageRl)
@@ -446,20 +449,21 @@ namespace MappingTools.Services
 
             return key switch
             {
-                "Zdr_Position" => $"{name} ({GetDistanceUnitName(distanceUnit)})",
+                "Zdr_Position" or "Zdr_StartPosition" or "Zdr_EndPosition" => $"{name} ({GetDistanceUnitName(distanceUnit)})",
                 "Zdr_Temperature" => _settingsService.Get("TemperatureUnit", (int)TemperatureUnit.Celsius) == (int)TemperatureUnit.Fahrenheit ? $"{name} (°F)" : $"{name} (°C)",
                 "Zdr_Humidity" => $"{name} (%)",
                 _ => name
             };
         }
 
-        private string GetCellValue(string key, MeasurementZdr measurement, NumberFormatInfo numberFormat)
+        private string GetCellValue(string key, MeasurementZdr measurement, DistanceUnit distanceUnit, NumberFormatInfo numberFormat)
         {
             string Number(double? value, string format) => value?.ToString(format, numberFormat) ?? string.Empty;
 
             switch (key)
             {
-                case "Zdr_Position": return Number(measurement.Position, "F3");
+                // Position comes in metres; start and end come already in the distance unit.
+                case "Zdr_Position": return measurement.Position.HasValue ? FormatDistance(measurement.Position.Value, distanceUnit, numberFormat) : string.Empty;
                 case "Zdr_Date": return measurement.Date?.ToString("G") ?? string.Empty;
                 case "Zdr_Rl": return Number(measurement.RL, "F1");
                 case "Zdr_RlMin": return Number(measurement.RLMin, "F1");
@@ -486,13 +490,16 @@ namespace MappingTools.Services
             }
         }
 
-        private static double ConvertDistance(double meters, DistanceUnit distanceUnit)
+        /// <summary>
+        /// Metres get one decimal, kilometres and miles three.
+        /// </summary>
+        private static string FormatDistance(double meters, DistanceUnit distanceUnit, NumberFormatInfo numberFormat)
         {
             return distanceUnit switch
             {
-                DistanceUnit.Kilometer => meters / 1000d,
-                DistanceUnit.Miles => meters / 1609.344,
-                _ => meters
+                DistanceUnit.Kilometer => (meters / 1000d).ToString("F3", numberFormat),
+                DistanceUnit.Miles => (meters / 1609.344).ToString("F3", numberFormat),
+                _ => meters.ToString("F1", numberFormat)
             };
         }
 
