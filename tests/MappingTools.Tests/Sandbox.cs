@@ -13,7 +13,7 @@ namespace MappingTools.Tests;
 /// </summary>
 public class Sandbox : IDisposable
 {
-    private static readonly string Base = Path.Combine(Path.GetTempPath(), "MappingTools.Tests");
+    private static readonly string Base = Path.Combine(Path.GetTempPath(), "mappingtools-tests");
 
     public string Root { get; }
     public ServiceProvider Provider { get; }
@@ -23,6 +23,8 @@ public class Sandbox : IDisposable
         Root = Path.Combine(Base, Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(Root, "tmp"));
         Directory.CreateDirectory(Path.Combine(Root, "data"));
+        // GetFolderPath gives an empty path for a roaming folder that does not exist.
+        Directory.CreateDirectory(Path.Combine(Root, "config"));
         Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(Root, "tmp"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
         Environment.SetEnvironmentVariable("HOME", Path.Combine(Root, "home"));
@@ -34,10 +36,12 @@ public class Sandbox : IDisposable
         services.AddSingleton<IDataBaseProviderZdr, DataBaseProviderZdr>();
         services.AddSingleton<IDatabaseInfoService, DatabaseInfoService>();
         services.AddSingleton<IJobService, JobService>();
+        services.AddSingleton<IMeasurementService, MeasurementService>();
         services.AddSingleton<IOpenDatabaseService, OpenDatabaseService>();
         services.AddSingleton<IGeometryInfoService, GeometryInfoService>();
         services.AddSingleton<IImportZdrService, ImportZdrService>();
         services.AddSingleton<IProfileService, ProfileService>();
+        services.AddSingleton<IReportExportService, ReportExportService>();
         Provider = services.BuildServiceProvider();
     }
 
