@@ -248,7 +248,7 @@ public partial class App : Application
 						{
 							// Not awaited: the window opens while the file loads. The surrounding
 							// try only covers the synchronous part of the call.
-							_ = openDatabaseService.OpenAsync(zdrFilePath, showDialogIfPathNotProvided: true);
+							_ = openDatabaseService.OpenAsync(zdrFilePath, copyFiles: true);
 						}
 					}
 				}

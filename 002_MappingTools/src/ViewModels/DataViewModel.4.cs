@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Interfaces;
 using MappingTools.Core.Messaging;
 using MappingTools.Core.Models;
-using MappingTools.Core.Models.Messages;
 using MappingTools.Properties;
 using MappingTools.Services;
 using Microsoft.Extensions.Logging;

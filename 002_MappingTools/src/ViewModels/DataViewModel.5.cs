@@ -3,9 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Messaging;
 using MappingTools.Core.Models;
-using MappingTools.Core.Resources.Localization;
-using MappingTools.Domain.Services;
-using MappingTools.Models;
 using MappingTools.Services;
 using Microsoft.Extensions.Logging;
 using System;
@@ -23,24 +20,6 @@ namespace MappingTools.ViewModels {
     /// ViewModel für die Datenansicht.
     /// </summary>
     public partial class DataViewModel : BaseViewModel {
-
-        [ObservableProperty]
-        private DataMode _dataMode;
-
-        [ObservableProperty]
-        private ObservableCollection<SelectedJob> _selectedJobs;
-
-        [ObservableProperty]
-        private SelectedJob _selectedJob;
-
-        [ObservableProperty]
-        private ObservableCollection<MeasurementZrm> _measurementsZrm;
-
-        [ObservableProperty]
-        private MeasurementZrm _selectedMeasurementZrm;
-
-        [ObservableProperty]
-        private ColumnsZrm _columnsZrm;
 
         /// <summary>
         /// Generiert die Liste der MeasurementZrs für die Karte. Für jeden Job den Job und Datensätze laden 
@@ -425,12 +404,12 @@ namespace MappingTools.ViewModels {
             // Kilometers and miles are rounded to three decimals and meters to one decimal. For
             // example, 2500 m gives 2.5 km, and 3218 m divided by 1609 gives 2.0 mi.
             double value = unit switch {
-                DistanceUnit.Kilometers => Math.Round(positionInMeters / 1000.0, 3),
+                DistanceUnit.Kilometer => Math.Round(positionInMeters / 1000.0, 3),
                 DistanceUnit.Miles => Math.Round(positionInMeters / 1609.0, 3),
                 _ => Math.Round(positionInMeters, 1) // Meter
             };
             string unitStr = unit switch {
-                DistanceUnit.Kilometers => "km",
+                DistanceUnit.Kilometer => "km",
                 DistanceUnit.Miles => "mi",
                 _ => "m"
             };

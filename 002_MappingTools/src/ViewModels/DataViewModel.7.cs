@@ -4,16 +4,10 @@ using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Win32;
 using Microsoft.Extensions.Logging;
-using MappingTools.Application.Services;
 using MappingTools.Core.Models;
 using MappingTools.Core.Messaging;
-using MappingTools.Core.Services;
-using MappingTools.Persistence.SqlCe.Repositories;
-using MappingTools.Services.Options;
 // Explicit usings for Telerik types
 using GridViewRowEditEndedEventArgs = Telerik.Windows.Controls.GridViewRowEditEndedEventArgs;
-using MappingTools.Services.Mapping;
-using MappingTools.Services.Models;
 using SelectionChangeEventArgs = Telerik.Windows.Controls.SelectionChangeEventArgs;
 
 
@@ -71,8 +65,9 @@ public partial class DataViewModel : BaseViewModel
     }
 
     /// <summary>
-    /// Async handler for editing Zrm measurement rows.
+    /// Async command for editing Zrm measurement rows.
     /// </summary>
+    [RelayCommand]
     private async Task EditZrm(GridViewRowEditEndedEventArgs args)
     {
         if (args.EditAction == Telerik.Windows.Controls.GridView.GridViewEditAction.Cancel)
@@ -110,7 +105,7 @@ public partial class DataViewModel : BaseViewModel
         }
     }
 
-    private async Task PopulateChartDataAsync()
+    private async Task GenerateChartDataZdrAsync()
     {
         // Create a snapshot of data to avoid lazy loading conflicts
         await Task.Delay(1); // Ensure async context

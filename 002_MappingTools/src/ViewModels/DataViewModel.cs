@@ -4,14 +4,11 @@ using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
-using MappingTools.Base;
 using MappingTools.Core.Models;
 using MappingTools.Core.Messaging;
 using MappingTools.Core.Interfaces;
 using Microsoft.Extensions.Logging;
-using MappingTools.Core.Utilities;
 using MappingTools.Properties;
-using MappingTools.Core.Services;
 
 namespace MappingTools.ViewModels {
     public partial class DataViewModel : BaseViewModel
@@ -273,28 +270,6 @@ namespace MappingTools.ViewModels {
                 // Neuladen der Tabelle
                 await GenerateMapListZrmAsync(false);
             }
-        }
-
-        [RelayCommand]
-        public async Task EditZrm(GridViewRowEditEndedEventArgs args)
-        {
-            // A cancelled edit has changed nothing, so neither the job's change flag nor the
-            // database is touched.
-            if (args.EditOperationType == GridViewEditOperationType.Cancel)
-                return;
-
-            // Änderungsstatus des Jobs vermerken
-            WeakReferenceMessenger.Default.Send(new OpenJobHasChangesMessage(new(SelectedJob, true)));
-
-            // The grid commits the edit into the bound object, so the item already holds the new
-            // values when it is saved.
-            var measurementZrm = (MeasurementZrm)args.Item;
-
-            // Änderungen in der DB speichern
-            await _measurementService.SaveChangesMeasurementMetaDataAsync(measurementZrm);
-
-            // Statusbar erneuern
-            WeakReferenceMessenger.Default.Send(new MeasurementZrmChangedMessage(measurementZrm));
         }
 
         [RelayCommand]

@@ -168,7 +168,7 @@ namespace MappingTools.ViewModels
             SelectedMeasurementZrs = null;
             SelectedMeasurementZdr = null;
             NoMeasurementSelected = true;
-            DetailsMode = DetailsMode.Data;
+            DetailsMode = DetailsMode.Value;
             DataMode = DataMode.None;
             ColumnsZrm = new ColumnsZrm();
             ColumnsDetailZrm = new ColumnsDetailZrm();
@@ -913,7 +913,7 @@ namespace MappingTools.ViewModels
                 await LoadProfilesAsync();
                 if (SelectedJob.DeviceType == "ZRM")
                 {
-                    DataMode = DataMode.DataZrm;
+                    DataMode = DataMode.Zrm;
                     // The geometry is set to null before the collection is replaced, so the bound
                     // selector does not hold an item from the old list. Setting it afterwards
                     // raises a change even when the same number is chosen again.
@@ -931,7 +931,7 @@ namespace MappingTools.ViewModels
                 }
                 else if (SelectedJob.DeviceType == "ZRS")
                 {
-                    DataMode = DataMode.DataZrs;
+                    DataMode = DataMode.Zrs;
                     SelectedGeometryType = null;
                     GeometryTypes = new ObservableCollection<GeometryType>()
                     {
@@ -946,7 +946,7 @@ namespace MappingTools.ViewModels
                 {
                     // Any device type other than ZRM and ZRS is treated as ZDR, which has no
                     // geometry choice.
-                    DataMode = DataMode.DataZdr;
+                    DataMode = DataMode.Zdr;
                     SelectedGeometryType = null;
                 }
             }

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Interfaces;
 using MappingTools.Core.Messaging;
 using MappingTools.Core.Models;
-using MappingTools.Core.Utilities;
 using MappingTools.Helper;
 using MappingTools.Properties;
 using Microsoft.Extensions.Logging;
