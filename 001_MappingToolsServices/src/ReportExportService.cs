@@ -498,7 +498,7 @@ namespace MappingTools.Services
             return distanceUnit switch
             {
                 DistanceUnit.Kilometer => (meters / 1000d).ToString("F3", numberFormat),
-                DistanceUnit.Miles => (meters / 1609.344).ToString("F3", numberFormat),
+                DistanceUnit.Miles => (meters / 1609.0).ToString("F3", numberFormat),
                 _ => meters.ToString("F1", numberFormat)
             };
         }
