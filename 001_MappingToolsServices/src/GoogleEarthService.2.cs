@@ -7,6 +7,7 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Processing;
 using System.IO.Compression;
 using System.Text;
+using Geometry = SharpKml.Dom.Geometry;
 using Point = SharpKml.Dom.Point;
 
 namespace MappingTools.Services
@@ -896,12 +897,12 @@ namespace MappingTools.Services
                     }
                     else
                     {
-                        // Small gives a width of 250 pixels, Large gives 400, and any other mode
+                        // Small gives a width of 250 pixels, Big gives 400, and any other mode
                         // gives 150.
                         var maxWidth = pictureMode switch
                         {
                             KmlPictureMode.Small => 250,
-                            KmlPictureMode.Large => 400,
+                            KmlPictureMode.Big => 400,
                             _ => 150
                         };
                         using (var image = await Image.LoadAsync(Path.Combine(databasePath, imageSourceFolder, imageFileName)))
@@ -941,7 +942,7 @@ namespace MappingTools.Services
                             var maxWidth = pictureMode switch
                             {
                                 KmlPictureMode.Small => 250,
-                                KmlPictureMode.Large => 400,
+                                KmlPictureMode.Big => 400,
                                 _ => 150
                             };
                             using (var image = await Image.LoadAsync(Path.Combine(databasePath, imageSourceFolder, imageFileName)))
@@ -985,7 +986,7 @@ namespace MappingTools.Services
                         var maxWidth = pictureMode switch
                         {
                             KmlPictureMode.Small => 250,
-                            KmlPictureMode.Large => 400,
+                            KmlPictureMode.Big => 400,
                             _ => 150
                         };
                         // The resize keeps the aspect ratio, with only the width fixed to the
@@ -1022,7 +1023,7 @@ namespace MappingTools.Services
                             var maxWidth = pictureMode switch
                             {
                                 KmlPictureMode.Small => 250,
-                                KmlPictureMode.Large => 400,
+                                KmlPictureMode.Big => 400,
                                 _ => 150
                             };
                             using (var image = await Image.LoadAsync(Path.Combine(databasePath, imageSourceFolder, imageFileName)))
@@ -1082,12 +1083,12 @@ namespace MappingTools.Services
                         }
                         else
                         {
-                            // Small gives a width of 250 pixels, Large gives 400, and anything
+                            // Small gives a width of 250 pixels, Big gives 400, and anything
                             // else gives 150. Original mode is handled above.
                             var maxWidth = pictureMode switch
                             {
                                 KmlPictureMode.Small => 250,
-                                KmlPictureMode.Large => 400,
+                                KmlPictureMode.Big => 400,
                                 _ => 150
                             };
                             using (var image = await Image.LoadAsync(imagePath))
