@@ -1137,9 +1137,6 @@ namespace MappingTools.Services
                 var measurements = _measurementService.GetMeasurementsZdr(distanceUnit);
                 var headers = _measurementService.GetMeasurementHeaderZdr();
 
-                // The picture lookups in GetImagesZdrAsync run after this close.
-                await _dataBaseProviderZdr.CloseAsync();
-
 
                 var internalFileName = Path.GetFileName(fileName);
                 var fileNameExtension = Path.GetExtension(fileName);
@@ -1299,6 +1296,9 @@ namespace MappingTools.Services
 
                     folder.AddFeature(placemark);
                 }
+
+                // Closed only now: the picture lookups in GetImagesZdrAsync read from it.
+                await _dataBaseProviderZdr.CloseAsync();
 
                 // Serialize the KML document
                 var serializer = new Serializer();
