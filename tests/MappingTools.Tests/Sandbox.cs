@@ -42,6 +42,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IImportZdrService, ImportZdrService>();
         services.AddSingleton<IProfileService, ProfileService>();
         services.AddSingleton<IReportExportService, ReportExportService>();
+        services.AddSingleton<IGoogleEarthService, GoogleEarthService>();
         Provider = services.BuildServiceProvider();
     }
 
