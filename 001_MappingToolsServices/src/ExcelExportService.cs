@@ -190,6 +190,13 @@ namespace MappingTools.Services
                         break;
                 }
 
+                if (useColors)
+                {
+                    // Loads the profiles, writing the default one if none are saved yet, before
+                    // the colour lookups read them.
+                    await _profileService.GetAsync();
+                }
+
                 var fahrenheit = _settingsService.Get("TemperatureUnit", (int)TemperatureUnit.Celsius) == (int)TemperatureUnit.Fahrenheit;
                 var sheets = new List<ExportSheet>();
                 foreach (var (job, measurements) in jobs)
@@ -342,7 +349,7 @@ namespace MappingTools.Services
             var text = value switch
             {
                 null => string.Empty,
-                double d => d.ToString(numberFormat),
+                double d => d.ToString("G15", numberFormat),
                 DateTime dt => dt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
                 IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
                 var other => other.ToString() ?? string.Empty
