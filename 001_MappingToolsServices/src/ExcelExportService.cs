@@ -303,7 +303,9 @@ namespace MappingTools.Services
                             };
                             if (sheet.Colors.TryGetValue((row, column), out var color))
                             {
-                                cell.Style.Fill.BackgroundColor = XLColor.FromArgb(int.Parse(color.TrimStart('#'), NumberStyles.HexNumber));
+                                // Profile colours are #AARRGGBB; a plain #RRGGBB is taken as opaque.
+                                var hex = color.TrimStart('#');
+                                cell.Style.Fill.BackgroundColor = XLColor.FromArgb(int.Parse(hex.Length == 6 ? "FF" + hex : hex, NumberStyles.HexNumber));
                             }
                         }
                     }
