@@ -118,10 +118,12 @@ namespace MappingTools.Services
                 sheet.Rows.Add(Array.Empty<object?>());
                 sheet.Rows.Add(new object?[] { $"Position ({distance})", "Date", "RL", "RLMin", "RLMax", "RLStdDev", "RLPass", "DC",
                     fahrenheit ? "Temperature (°F)" : "Temperature (°C)", "Humidity", "Speed", "StartLat", "StartLng", "EndLat", "EndLng",
-                    "StartPosition", "EndPosition", "Reference", "Marker", "NumberOfImages", "NumberOfSpeechFiles" });
+                    $"StartPosition ({distance})", $"EndPosition ({distance})", "Reference", "Marker", "NumberOfImages", "NumberOfSpeechFiles" });
                 foreach (var m in measurements)
                 {
-                    sheet.Rows.Add(new object?[] { m.Position, m.Date, m.RL, m.RLMin, m.RLMax, m.RLStdDev, m.RLPass, m.DC,
+                    // Position comes in metres; start and end come already in the distance unit.
+                    var position = distanceUnit switch { DistanceUnit.Kilometer => m.Position / 1000, DistanceUnit.Miles => m.Position / 1609, _ => m.Position };
+                    sheet.Rows.Add(new object?[] { position, m.Date, m.RL, m.RLMin, m.RLMax, m.RLStdDev, m.RLPass, m.DC,
                         fahrenheit ? m.Temperature * 9 / 5 + 32 : m.Temperature, m.Humidity, m.Speed,
                         m.StartGps?.Lat, m.StartGps?.Lng, m.EndGps?.Lat, m.EndGps?.Lng,
                         m.StartPosition, m.EndPosition, m.Reference, m.Marker, m.NumberOfImages, m.NumberOfSpeechFiles });

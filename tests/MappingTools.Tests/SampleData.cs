@@ -68,6 +68,30 @@ public static class SampleData
     }
 
     /// <summary>
+    /// Adds a measurement set to a job of the sample: one measurement per value of geometry 0,
+    /// taken the given minutes after JobDate, with AirTemperature minute + 0.5 and the set's
+    /// location "Depot" and picture "set{minute}.jpg".
+    /// </summary>
+    public static MeasurementSet AddMeasurementSet(SampleZsdf sample, Job job, int minute, params double[] values)
+    {
+        using var connection = new SqliteConnection($"Data Source={sample.FileName};Pooling=False");
+        var set = new MeasurementSet { JobID = job.JobId, InfoID = sample.Sets[0].InfoID, LastMeasurementNumber = values.Length };
+        connection.Execute("INSERT INTO [MeasurementSet] (MeasurementSetID, JobID, InfoID, LastMeasurementNumber) VALUES (@MeasurementSetID, @JobID, @InfoID, @LastMeasurementNumber)", set);
+        var info = new MeasurementSetInfo { MeasurementSetID = set.MeasurementSetID, Location = "Depot", Pictures = $"set{minute}.jpg" };
+        connection.Execute("INSERT INTO [MeasurementSetInfo] (MeasurementSetInfoID, MeasurementSetID, Location, Pictures) VALUES (@MeasurementSetInfoID, @MeasurementSetID, @Location, @Pictures)", info);
+        for (int i = 0; i < values.Length; i++)
+        {
+            var measurement = new Measurement { MeasurementSetID = set.MeasurementSetID, MeasurementNumber = i + 1, DateTime = JobDate.AddMinutes(minute + i), AirTemperature = minute + 0.5 };
+            connection.Execute("INSERT INTO [Measurement] (MeasurementID, MeasurementSetID, MeasurementNumber, DateTime, AirTemperature) VALUES (@MeasurementID, @MeasurementSetID, @MeasurementNumber, @DateTime, @AirTemperature)", measurement);
+            connection.Execute("INSERT INTO [Geometry] (GeometryID, MeasurementID, Value, Valid) VALUES (0, @MeasurementID, @Value, 1)", new { measurement.MeasurementID, Value = values[i] });
+            sample.Measurements.Add(measurement);
+        }
+
+        sample.Sets.Add(set);
+        return set;
+    }
+
+    /// <summary>
     /// A ZDR file with one run of the given RL values at positions 0, 10, 20 ... metres.
     /// </summary>
     public static ZMFD CreateZmdf(string fileName, params double[] rlValues)

@@ -43,6 +43,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IProfileService, ProfileService>();
         services.AddSingleton<IReportExportService, ReportExportService>();
         services.AddSingleton<IGoogleEarthService, GoogleEarthService>();
+        services.AddSingleton<IExcelExportService, ExcelExportService>();
         Provider = services.BuildServiceProvider();
     }
 
