@@ -80,6 +80,8 @@ public class Sandbox : IDisposable
         services.AddSingleton<IImportZdrService, ImportZdrService>();
         services.AddSingleton<IProfileService, ProfileService>();
         services.AddSingleton<IReportExportService, ReportExportService>();
+        services.AddSingleton<IGoogleEarthService, GoogleEarthService>();
+        services.AddSingleton<IExcelExportService, ExcelExportService>();
         Provider = services.BuildServiceProvider();
     }
 
