@@ -20,8 +20,9 @@ public partial class ExportGoogleEarthWindow : RadWindow
     /// <summary>
     /// No view model is injected; it arrives through SetViewModelAsync, which also initializes it.
     /// </summary>
-    public ExportGoogleEarthWindow()
+    public ExportGoogleEarthWindow(ILogger<ExportGoogleEarthWindow> logger)
     {
+        _logger = logger;
         InitializeComponent();
 
         // Register throws on a duplicate registration for this recipient, hence the guard.
