@@ -127,6 +127,8 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public LocationRect GetBestView(IEnumerable<object> items)
         {
+            // Items set just before have no containers, and so no locations, until layout ran.
+            UpdateLayout();
             var locations = items
                 .Select(item => ItemContainerGenerator.ContainerFromItem(item) ?? item)
                 .Select(MapLayer.FindLocation)

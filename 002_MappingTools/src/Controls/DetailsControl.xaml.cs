@@ -1,13 +1,22 @@
 using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Messaging;
 using MappingTools.Services;
+using MappingTools.ViewModels;
 using System.Windows.Controls;
 
 namespace MappingTools.Controls {
     public partial class DetailsControl : UserControl {
+        private DetailsViewModel? ViewModel => DataContext as DetailsViewModel;
+
         public DetailsControl() {
             InitializeComponent();
             DataContext = this;
+
+            // The set-info edits and the map geometry choice reach the view model as its commands'
+            // event arguments.
+            gridInfoZrm.RowEditEnded += (_, args) => ViewModel?.InfoEditZrmCommand.Execute(args);
+            gridInfoZrs.RowEditEnded += (_, args) => ViewModel?.InfoEditZrsCommand.Execute(args);
+            comboGeometry.SelectionChanged += (_, args) => ViewModel?.GeometryTypeChangedCommand.Execute(args);
 
             // Guards against a second registration for this recipient, which would make the
             // messenger throw.
