@@ -137,11 +137,13 @@ public partial class CopyWindow : RadWindow
     }
 
     /// <summary>
-    /// Removes the folder handler so later folder requests no longer reach this closed window.
+    /// Removes the handlers so later requests no longer reach this closed window.
     /// </summary>
     protected override bool OnClosing()
     {
         WeakReferenceMessenger.Default.Unregister<SelectFolderMessage>(this);
+        WeakReferenceMessenger.Default.Unregister<SelectDatabaseMessage>(this);
+        WeakReferenceMessenger.Default.Unregister<CloseCopyWindowMessage>(this);
         return base.OnClosing();
     }
 }

@@ -4,6 +4,7 @@ using MappingTools.Core.Interfaces;
 using MappingTools.Persistence.SqlCe;
 using MappingTools.Properties;
 using MappingTools.Services;
+using MappingTools.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -82,6 +83,8 @@ public class Sandbox : IDisposable
         services.AddSingleton<IReportExportService, ReportExportService>();
         services.AddSingleton<IGoogleEarthService, GoogleEarthService>();
         services.AddSingleton<IExcelExportService, ExcelExportService>();
+        services.AddSingleton<DataBaseViewModel>();
+        services.AddTransient<CopyViewModel>();
         Provider = services.BuildServiceProvider();
     }
 

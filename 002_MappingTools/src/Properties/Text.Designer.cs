@@ -184,6 +184,15 @@ namespace MappingTools.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Delete {0} measurement(s)?.
+        /// </summary>
+        public static string Data_DeleteMeasurement_Question {
+            get {
+                return ResourceManager.GetString("Data_DeleteMeasurement_Question", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Remove the picture of this measurement?.
         /// </summary>
         public static string Data_RemovePicture_Question {
