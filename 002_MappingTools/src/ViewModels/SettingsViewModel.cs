@@ -1211,6 +1211,15 @@ namespace MappingTools.ViewModels
             }
         }
 
+        partial void OnSelectedDecimalSeparatorChanged(DecimalSeparator value)
+        {
+            if (_loadingData)
+                return;
+
+            if (value != null)
+                _settingsService.SetAndSave("DecimalSeparatorUnit", (int)value.Unit);
+        }
+
         /// <summary>
         /// Stores the number 0–2, which LoadColumns maps back to the matching geometry entry.
         /// </summary>
