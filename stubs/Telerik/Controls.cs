@@ -1,5 +1,5 @@
-// Stand-in for Telerik UI for WPF: list box and slider on WPF's own, and the holders of the
-// localization source and the palette variation.
+// Stand-in for Telerik UI for WPF: list box (scrolled to an item or an index) and slider on
+// WPF's own, and the holders of the localization source and the palette variation.
 using System.Resources;
 using System.Windows.Controls;
 
@@ -7,6 +7,16 @@ namespace Telerik.Windows.Controls;
 
 public class RadListBox : ListBox
 {
+    /// <summary>
+    /// Scrolls to the item at the given index, as Telerik's list box does for a number.
+    /// </summary>
+    public void ScrollIntoView(int index)
+    {
+        if (index >= 0 && index < Items.Count)
+        {
+            base.ScrollIntoView(Items[index]);
+        }
+    }
 }
 
 public class RadSlider : Slider

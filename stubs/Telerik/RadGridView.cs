@@ -38,7 +38,12 @@ public class RadGridView : DataGrid
     protected override void OnSelectionChanged(SelectionChangedEventArgs e)
     {
         base.OnSelectionChanged(e);
-        SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.RemovedItems, e.AddedItems) { Source = this });
+        SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.RemovedItems, e.AddedItems)
+        {
+            // WPF lets Source be set only on arguments that name their routed event.
+            RoutedEvent = SelectionChangedEvent,
+            Source = this
+        });
     }
 
     protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)

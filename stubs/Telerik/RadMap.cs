@@ -1,9 +1,13 @@
 // Stand-in for Telerik UI for WPF: RadMap without map tiles. Its layers lie on top of each other
-// and place their items by MapLayer.Location around the map's Center at its ZoomLevel.
+// and place their items by MapLayer.Location around the map's Center at its ZoomLevel; a click on
+// an item changes the layer's selection.
 using System.Collections;
+using System.Collections.Specialized;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls.Map;
@@ -102,14 +106,19 @@ namespace Telerik.Windows.Controls
 
     /// <summary>
     /// An items control over the whole map whose items are placed by MapLayer.Location, set on the
-    /// item or on the root of its template.
+    /// item or on the root of its template. A click on an item selects it, a click on a selected
+    /// item deselects it, and SelectionChanged tells which.
     /// </summary>
     public abstract class MapLayerBase : ItemsControl
     {
+        private readonly List<object> _selectedItems = new();
+
         protected MapLayerBase()
         {
             ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(MapLayerPanel)));
         }
+
+        public event SelectionChangedEventHandler? SelectionChanged;
 
         internal RadMap? Map => ItemsControlFromItemContainer(this) as RadMap ?? Parent as RadMap;
 
@@ -143,6 +152,34 @@ namespace Telerik.Windows.Controls
             return new LocationRect(
                 new Location(locations.Max(l => l.Latitude), locations.Min(l => l.Longitude)),
                 new Location(locations.Min(l => l.Latitude), locations.Max(l => l.Longitude)));
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (e.OriginalSource is not DependencyObject element || ContainerFromElement(this, element) is not { } container)
+            {
+                return;
+            }
+
+            var item = ItemContainerGenerator.ItemFromContainer(container);
+            var deselected = _selectedItems.Remove(item);
+            if (!deselected)
+            {
+                _selectedItems.Add(item);
+            }
+
+            var changed = new List<object> { item };
+            var none = new List<object>();
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent,
+                deselected ? changed : none, deselected ? none : changed) { Source = this });
+        }
+
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            // Items that left the layer leave its selection.
+            _selectedItems.RemoveAll(item => !Items.Contains(item));
         }
 
         internal void InvalidatePanel()

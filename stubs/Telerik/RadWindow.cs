@@ -12,6 +12,23 @@ namespace Telerik.Windows.Controls;
 /// </summary>
 public class RadWindow : Window
 {
+    private bool _showingAsDialog;
+    private bool? _dialogResult;
+
+    /// <summary>
+    /// Shows the window modally and returns the DialogResult it set before it was hidden: WPF
+    /// clears DialogResult when the closing is cancelled, so it is kept here. Closed without a
+    /// choice gives false.
+    /// </summary>
+    public new bool? ShowDialog()
+    {
+        _showingAsDialog = true;
+        _dialogResult = null;
+        base.ShowDialog();
+        _showingAsDialog = false;
+        return _dialogResult ?? false;
+    }
+
     /// <summary>
     /// Called when the window is about to close; returning false keeps it open.
     /// </summary>
@@ -31,6 +48,14 @@ public class RadWindow : Window
         e.Cancel = true;
         if (OnClosing())
         {
+            // Only the first close ends the dialog; a Close() after setting DialogResult comes
+            // when WPF has cleared it again.
+            if (_showingAsDialog)
+            {
+                _showingAsDialog = false;
+                _dialogResult = DialogResult;
+            }
+
             Hide();
         }
     }

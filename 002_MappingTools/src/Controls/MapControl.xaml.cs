@@ -23,6 +23,12 @@ namespace MappingTools.Controls
             InitializeComponent();
             DataContext = this;
 
+            // A click on a marker selects its row: ZRM/ZRS markers through the first command, the
+            // ZDR dots and labels through the second.
+            mapVisualizationLayer.SelectionChanged += (_, args) => ViewModel?.MeasurementSelectedCommand.Execute(args);
+            mapVisualizationLayerZdr.SelectionChanged += (_, args) => ViewModel?.MeasurementZdrSelectedCommand.Execute(args);
+            mapVisualizationLayerZdrInfo.SelectionChanged += (_, args) => ViewModel?.MeasurementZdrSelectedCommand.Execute(args);
+
             // Register throws if this recipient already has a handler for the message type, so
             // each registration is checked first.
             if (!WeakReferenceMessenger.Default.IsRegistered<MapMeasurementsLoadedMessage>(this))
