@@ -256,6 +256,10 @@ public partial class DataViewModel : BaseViewModel
             // copied into the collection before the database is closed.
             await _dataBaseProviderZdr.OpenAsync(databaseTempFileName);
             var list = _measurementService.GetMeasurementsZdr((DistanceUnit)Settings.Default.DistanceUnit);
+            foreach (var measurement in list.Where(c => c.RL != null))
+            {
+                measurement.Color = _profileService.GetColorForValueZdr(measurement.RL!.Value);
+            }
             HasNoMeasurements = !list.Any();
             MeasurementsZdr = new ObservableCollection<MeasurementZdr>(list);
             await _dataBaseProviderZdr.CloseAsync();

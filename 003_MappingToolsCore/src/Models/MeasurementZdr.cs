@@ -74,6 +74,10 @@ namespace MappingTools.Core.Models {
         public string Marker { get; set; } = string.Empty;
         public string StartPosition { get; set; } = string.Empty;
         public string EndPosition { get; set; } = string.Empty;
+        /// <summary>
+        /// The ZDR profile's colour for RL, set by the data view for the grid; null without RL.
+        /// </summary>
+        public string? Color { get; set; }
 
         #endregion Properties ----------------
     }
