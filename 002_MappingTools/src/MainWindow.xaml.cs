@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Windows.Controls.Primitives;
 using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Messaging;
+using MappingTools.Core.Models;
 using MappingTools.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -25,6 +26,13 @@ public partial class MainWindow : Window
         // Set before InitializeComponent so OnInitialized finds the view model.
         DataContext = viewModel;
         InitializeComponent();
+
+        // The window opens where and as large as it was last closed.
+        Left = Properties.Settings.Default.WindowLeft;
+        Top = Properties.Settings.Default.WindowTop;
+        Width = Properties.Settings.Default.WindowWidth;
+        Height = Properties.Settings.Default.WindowHeight;
+        WindowState = Properties.Settings.Default.WindowState;
 
         databaseView.DataContext = App.ServiceProvider.GetService<DataBaseViewModel>();
         dataView.DataContext = App.ServiceProvider.GetService<DataViewModel>();
@@ -335,6 +343,32 @@ public partial class MainWindow : Window
         if (ViewModel != null)
         {
             await ViewModel.InitializeAsync(this);
+        }
+    }
+
+    /// <summary>
+    /// Keeps the window's place and size for the next start: the normal window's bounds, and
+    /// maximized or normal (a minimized window opens normal).
+    /// </summary>
+    protected override void OnClosing(CancelEventArgs e)
+    {
+        base.OnClosing(e);
+        Properties.Settings.Default.WindowLeft = RestoreBounds.Left;
+        Properties.Settings.Default.WindowTop = RestoreBounds.Top;
+        Properties.Settings.Default.WindowWidth = RestoreBounds.Width;
+        Properties.Settings.Default.WindowHeight = RestoreBounds.Height;
+        Properties.Settings.Default.WindowState = WindowState == WindowState.Minimized ? WindowState.Normal : WindowState;
+        Properties.Settings.Default.Save();
+    }
+
+    /// <summary>
+    /// A click on a chart bar selects the ZDR row at its position.
+    /// </summary>
+    private void ChartBar_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+    {
+        if ((sender as FrameworkElement)?.DataContext is ChartDataPoint point)
+        {
+            WeakReferenceMessenger.Default.Send(new ChartMeasurementSelectedMessage(point.MeasurementPosition));
         }
     }
 
