@@ -11,9 +11,10 @@ using System.Text.Json;
 namespace MappingTools.Services
 {
     /// <summary>
-    /// Writes the measurements of ZRM and ZRS jobs by field settings, and the open ZDR file, as
-    /// xlsx or csv. The jobs and measurements to export are requested from the data view by
-    /// message. Field keys are the measurement property names that the data grid columns show.
+    /// Writes the measurements of ZRM and ZRS jobs by field settings as xlsx or tab-separated text,
+    /// and the open ZDR file as the ZDR software's text export. The jobs and measurements to
+    /// export are requested from the data view by message. Field keys are the measurement
+    /// property names that the data grid columns show.
     /// </summary>
     public class ExcelExportService : IExcelExportService
     {
@@ -78,9 +79,9 @@ namespace MappingTools.Services
         }
 
         /// <summary>
-        /// Writes the header and all measurements of the open ZDR file; if none is open, the
-        /// selected ZDR job's temp copy is opened for the export and closed again. A target ending
-        /// in .xlsx gets a workbook, any other a csv text.
+        /// Writes the header and all measurements of the open ZDR file as the tab-separated text
+        /// export of the ZDR software that ImportZdrService reads; if none is open, the selected
+        /// ZDR job's temp copy is opened for the export and closed again.
         /// </summary>
         public async Task<Tuple<bool, string>> ExportZdrAsync(string fileName)
         {
@@ -103,33 +104,37 @@ namespace MappingTools.Services
                     openedHere = true;
                 }
 
-                var distanceUnit = (DistanceUnit)_settingsService.Get("DistanceUnit", (int)DistanceUnit.Meter);
-                var fahrenheit = _settingsService.Get("TemperatureUnit", (int)TemperatureUnit.Celsius) == (int)TemperatureUnit.Fahrenheit;
-                var header = _measurementService.GetMeasurementHeaderZdr();
-                var measurements = _measurementService.GetMeasurementsZdr(distanceUnit);
-
-                var distance = distanceUnit switch { DistanceUnit.Kilometer => "km", DistanceUnit.Meter => "m", _ => "mi" };
-                var sheet = new ExportSheet(header.Name);
-                // Header block: one name/value row per header property, then an empty row.
-                foreach (var property in typeof(MeasurementHeaderZdr).GetProperties())
+                var header = _dataBaseProviderZdr.GetHeader();
+                var measurements = _dataBaseProviderZdr.GetMeasurements();
+                var numberFormat = GetNumberFormat();
+                // The file keeps metres, °C and m/s; the export has km, °C and km/h, and whole
+                // numbers where the import reads integers.
+                string Km(double metres) => (metres / 1000).ToString("F3", numberFormat);
+                string Number(double value) => value.ToString("G15", numberFormat);
+                string Date(DateTime date) => date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                // Lines 0 to 17 are "label<TAB>value" (10 and 17 empty), line 18 the column heads,
+                // then one row per position; the import reads Direction "0" as set.
+                var lines = new List<string>
                 {
-                    sheet.Rows.Add(new[] { property.Name, property.GetValue(header) });
-                }
-                sheet.Rows.Add(Array.Empty<object?>());
-                sheet.Rows.Add(new object?[] { $"Position ({distance})", "Date", "RL", "RLMin", "RLMax", "RLStdDev", "RLPass", "DC",
-                    fahrenheit ? "Temperature (°F)" : "Temperature (°C)", "Humidity", "Speed", "StartLat", "StartLng", "EndLat", "EndLng",
-                    $"StartPosition ({distance})", $"EndPosition ({distance})", "Reference", "Marker", "NumberOfImages", "NumberOfSpeechFiles" });
+                    $"Device\t{header.DeviceName} S/N {header.SerialNumber}", $"Date\t{Date(header.DateValue)}", $"Name\t{header.Name}",
+                    $"Region\t{header.Region}", $"Street\t{header.Street}", $"Direction\t{(header.Direction == 1 ? 0 : 1)}", $"Line\t{header.Line}",
+                    $"Start\t{Km(header.PositionOffset)}", $"Interval\t{Km(header.Interval)}", $"Side\t{header.Side}", "", $"Comment\t{header.Comment}",
+                    $"Driver\t{header.Driver}", $"Client\t{header.Order?.ClientName}", $"Order\t{header.Order?.OrderID}",
+                    $"Order date\t{header.Order?.OrderDate}", $"Presettings\t{header.MarkingPreSettings}", "",
+                    "Position (km)\tDate\tRL\tRLMin\tRLMax\tRLStdDev\tRLPass\tDC\tMarker\tTemperature (°C)\tHumidity\tSpeed (km/h)\tReference\tStartLong\tStartLat\tEndLong\tEndLat"
+                };
                 foreach (var m in measurements)
                 {
-                    // Position comes in metres; start and end come already in the distance unit.
-                    var position = distanceUnit switch { DistanceUnit.Kilometer => m.Position / 1000, DistanceUnit.Miles => m.Position / 1609, _ => m.Position };
-                    sheet.Rows.Add(new object?[] { position, m.Date, m.RL, m.RLMin, m.RLMax, m.RLStdDev, m.RLPass, m.DC,
-                        fahrenheit ? m.Temperature * 9 / 5 + 32 : m.Temperature, m.Humidity, m.Speed,
-                        m.StartGps?.Lat, m.StartGps?.Lng, m.EndGps?.Lat, m.EndGps?.Lng,
-                        m.StartPosition, m.EndPosition, m.Reference, m.Marker, m.NumberOfImages, m.NumberOfSpeechFiles });
+                    var rl = m.RLValues;
+                    lines.Add(string.Join("\t", Km(m.Position), Date(m.DateValue), Number(rl.RL), Number(rl.RLMin), Number(rl.RLMax), Number(rl.RLStdDev),
+                        rl.RLPass.ToString("F0", numberFormat), rl.DC?.ToString(numberFormat), string.Join(";", m.Markers.Select(c => Number(c.Position / 1000) + "_" + c.Name)),
+                        m.Temperature.ToString("F0", numberFormat), m.Humidity.ToString("F0", numberFormat), Number(m.Speed * 3.6),
+                        string.Join(";", m.References.Select(c => Number(c.Position / 1000) + "_" + c.Name)),
+                        Number(m.StartPosition.Lng), Number(m.StartPosition.Lat), Number(m.EndPosition.Lng), Number(m.EndPosition.Lat)));
                 }
 
-                await WriteAsync(new List<ExportSheet> { sheet }, string.Equals(Path.GetExtension(fileName), ".xlsx", StringComparison.OrdinalIgnoreCase), fileName);
+                // ImportZdrService reads the file as ISO-8859-1.
+                await File.WriteAllLinesAsync(fileName, lines, Encoding.Latin1);
                 _logger.LogInformation("ZDR export written. FileName: {FileName}, Measurements: {Count}", fileName, measurements.Count);
                 return new Tuple<bool, string>(true, string.Empty);
             }
@@ -325,16 +330,10 @@ namespace MappingTools.Services
                 return;
             }
 
-            // The csv uses the decimal separator setting; with a comma as decimal separator the
-            // fields are separated by semicolons.
-            var decimalSeparator = _settingsService.Get<DecimalSeparatorUnit>("DecimalSeparatorUnit", DecimalSeparatorUnit.Comma) switch
-            {
-                DecimalSeparatorUnit.Dot => ".",
-                DecimalSeparatorUnit.Comma => ",",
-                _ => CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator
-            };
-            var numberFormat = new NumberFormatInfo { NumberDecimalSeparator = decimalSeparator, NumberGroupSeparator = string.Empty };
-            var separator = decimalSeparator == "," ? ";" : ",";
+            // The text is tab-separated, as the .xls text files of the ZDR software are, and uses
+            // the decimal separator setting.
+            var numberFormat = GetNumberFormat();
+            var separator = "\t";
 
             var builder = new StringBuilder();
             for (var index = 0; index < sheets.Count; index++)
@@ -346,6 +345,17 @@ namespace MappingTools.Services
                 }
             }
             await File.WriteAllTextAsync(fileName, builder.ToString(), Encoding.UTF8);
+        }
+
+        private NumberFormatInfo GetNumberFormat()
+        {
+            var decimalSeparator = _settingsService.Get<DecimalSeparatorUnit>("DecimalSeparatorUnit", DecimalSeparatorUnit.Comma) switch
+            {
+                DecimalSeparatorUnit.Dot => ".",
+                DecimalSeparatorUnit.Comma => ",",
+                _ => CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator
+            };
+            return new NumberFormatInfo { NumberDecimalSeparator = decimalSeparator, NumberGroupSeparator = string.Empty };
         }
 
         private static string ToCsv(object? value, NumberFormatInfo numberFormat, string separator)

@@ -393,9 +393,9 @@ namespace MappingTools.Services
                     else
                         datapoint.StartPosition = null;
 
-                    // The cast truncates, unlike the rounding used for metadata: 12.3456 becomes
-                    // 12345.
-                    datapoint.Position = (int)(double.Parse(splitDataline[0], numberFormatInfo) * 1000);
+                    // Rounded as the metadata start position is: 16.150 becomes 16150, where a cast
+                    // would truncate 16149.999... to 16149.
+                    datapoint.Position = Convert.ToInt32(double.Parse(splitDataline[0], numberFormatInfo) * 1000);
                     var tempCultureInfo = dataCulture;
                     // A date that doesn't parse throws, which drops the row through the catch
                     // below.

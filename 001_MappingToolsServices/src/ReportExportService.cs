@@ -452,6 +452,12 @@ namespace MappingTools.Services
                 "Zdr_Position" or "Zdr_StartPosition" or "Zdr_EndPosition" => $"{name} ({GetDistanceUnitName(distanceUnit)})",
                 "Zdr_Temperature" => _settingsService.Get("TemperatureUnit", (int)TemperatureUnit.Celsius) == (int)TemperatureUnit.Fahrenheit ? $"{name} (°F)" : $"{name} (°C)",
                 "Zdr_Humidity" => $"{name} (%)",
+                "Zdr_Speed" => (SpeedUnit)_settingsService.Get("SpeedUnit", (int)SpeedUnit.KilometerPerHour) switch
+                {
+                    SpeedUnit.KilometerPerHour => $"{name} (km/h)",
+                    SpeedUnit.MeterPerSecond => $"{name} (m/s)",
+                    _ => $"{name} (mph)"
+                },
                 _ => name
             };
         }
@@ -479,7 +485,14 @@ namespace MappingTools.Services
                     }
                     return Number(temperature, "F1");
                 case "Zdr_Humidity": return Number(measurement.Humidity, "F1");
-                case "Zdr_Speed": return Number(measurement.Speed, "F1");
+                case "Zdr_Speed":
+                    // Speed comes in m/s; miles are 1609 m, as for distances.
+                    return Number((SpeedUnit)_settingsService.Get("SpeedUnit", (int)SpeedUnit.KilometerPerHour) switch
+                    {
+                        SpeedUnit.KilometerPerHour => measurement.Speed * 3.6,
+                        SpeedUnit.MeterPerSecond => measurement.Speed,
+                        _ => measurement.Speed * 3600 / 1609
+                    }, "F1");
                 case "Zdr_Reference": return measurement.Reference ?? string.Empty;
                 case "Zdr_Marker": return measurement.Marker ?? string.Empty;
                 case "Zdr_NrImages": return measurement.NumberOfImages.ToString();

@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Interfaces;
 using MappingTools.Core.Messaging;
 using MappingTools.Core.Models;
+using MappingTools.Domain;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 
@@ -118,8 +119,8 @@ public class ExcelExportServiceTests : IDisposable
 
         Assert.True(success, message);
         var lines = File.ReadAllLines(target);
-        Assert.Equal("AirTemperature;Location", lines[0]);
-        Assert.Equal(new[] { "10,5;Depot", "21;Town", "21;Town", "21;Town" }, lines.Skip(1).OrderBy(l => l, StringComparer.Ordinal));
+        Assert.Equal("AirTemperature\tLocation", lines[0]);
+        Assert.Equal(new[] { "10,5\tDepot", "21\tTown", "21\tTown", "21\tTown" }, lines.Skip(1).OrderBy(l => l, StringComparer.Ordinal));
 
         // The data view's job is open again after the other jobs were read.
         _sandbox.Get<ISettingsService>().SetAndSave("DecimalSeparatorUnit", (int)DecimalSeparatorUnit.Dot);
@@ -128,7 +129,7 @@ public class ExcelExportServiceTests : IDisposable
         (success, message) = await Service.ExportZrmAsync(Mode(ExcelExportUnit.JobSelected), settings, false, false, false, target);
 
         Assert.True(success, message);
-        Assert.Equal(new[] { "AirTemperature,Location", "10.5,Depot" }, File.ReadAllLines(target));
+        Assert.Equal(new[] { "AirTemperature\tLocation", "10.5\tDepot" }, File.ReadAllLines(target));
     }
 
     [Fact]
@@ -149,23 +150,27 @@ public class ExcelExportServiceTests : IDisposable
     }
 
     [Fact]
-    public async Task ZdrExportHoldsHeaderAndMeasurements()
+    public async Task ZdrExportIsReadBackByTheImport()
     {
-        SampleData.CreateZmdf(_sandbox.File("run.zmdf"), 30.5, 40, 55);
+        var run = SampleData.CreateZmdf(_sandbox.File("run.zmdf"), 30.5, 40, 55).MeasurementRun;
         _job = (await OpenAsync(_sandbox.File("run.zmdf"))).Single();
-        var target = _sandbox.File("run.xlsx");
+        var target = _sandbox.File("run.xls");
+        _sandbox.Get<ISettingsService>().SetAndSave("DecimalSeparatorUnit", (int)DecimalSeparatorUnit.Comma);
 
         var (success, message) = await Service.ExportZdrAsync(target);
 
         Assert.True(success, message);
         Assert.False(_sandbox.Get<IDataBaseProviderZdr>().IsOpen());
-        using var workbook = new XLWorkbook(target);
-        var sheet = workbook.Worksheet(1);
-        Assert.Contains(sheet.Column(2).CellsUsed(), c => c.GetString() == "ZDR-0042");
-        var header = sheet.Column(1).CellsUsed().Single(c => c.GetString().StartsWith("Position (")).Address.RowNumber;
-        Assert.Equal("RL", sheet.Cell(header, 3).GetString());
-        Assert.Equal(new[] { 30.5, 40, 55 }, Enumerable.Range(header + 1, 3).Select(r => sheet.Cell(r, 3).GetDouble()));
-        Assert.True(sheet.Cell(header + 4, 3).IsEmpty());
+        // The speed of 50 m/s is written in km/h.
+        Assert.Equal(new[] { "0,010", "180" }, File.ReadAllLines(target)[20].Split('\t').Where((_, i) => i is 0 or 11));
+        var imported = await _sandbox.Get<IImportZdrService>().ImportZdrAsync(target, DecimalSeparatorUnit.Auto);
+        Assert.True(imported.Success, imported.ErrorMessage);
+        var provider = _sandbox.Get<IDataBaseProviderZdr>();
+        Assert.True(await provider.OpenAsync(Assert.Single(imported.Lines).Filename));
+        object Header(ZMDFHeader h) => (h.SerialNumber, h.DeviceName, h.DateValue, h.Name, h.Region, h.Street, h.Direction, h.Interval);
+        Assert.Equal(Header(run.Header), Header(provider.GetHeader()));
+        object Values(ZMDFMeasurement m) => (m.Position, m.DateValue, m.RLValues.RL, m.RLValues.RLMin, m.RLValues.RLMax, m.Speed, Math.Round(m.EndPosition.Lat, 9));
+        Assert.Equal(run.Measurements.Select(Values), provider.GetMeasurements().Select(Values));
     }
 
     [Fact]

@@ -34,7 +34,7 @@ public class ImportZdrServiceTests : IDisposable
     {
         string fileName = WriteExport(Header,
             "0.000\t2024-05-03 10:00:01\t250\t240\t260\t3.5\t1\t\t20\t55\t36\t\t11.5\t48.1\t11.5\t48.2",
-            "0.010\t2024-05-03 10:00:02\t180.5\t170\t190\t4\t0\t0.005_A\t21\t56\t36\t\t11.5\t48.2\t11.5\t48.3");
+            "16.150\t2024-05-03 10:00:02\t180.5\t170\t190\t4\t0\t0.005_A\t21\t56\t36\t\t11.5\t48.2\t11.5\t48.3");
 
         ImportZdrResult result = await _sandbox.Get<IImportZdrService>().ImportZdrAsync(fileName, DecimalSeparatorUnit.Auto);
 
@@ -46,9 +46,10 @@ public class ImportZdrServiceTests : IDisposable
         Assert.Equal("0042", provider.GetInfo().InfoID);
         Assert.Equal("Run A", provider.GetHeader().Name);
         Assert.Equal(new[] { 250d, 180.5 }, provider.GetMeasurements().Select(m => m.RLValues.RL));
-        Assert.Equal(new[] { 0d, 10d }, provider.GetMeasurements().Select(m => m.Position));
-        Assert.Equal(10, provider.GetMeasurement(10).Speed, 6);
-        Assert.Equal("A", Assert.Single(provider.GetMeasurement(10).Markers).Name);
+        // 16.150 km is 16150 m, not the 16149 a truncation of 16149.999... gives.
+        Assert.Equal(new[] { 0d, 16150d }, provider.GetMeasurements().Select(m => m.Position));
+        Assert.Equal(10, _sandbox.Get<IMeasurementService>().GetMeasurementZdr(16150, DistanceUnit.Meter).Speed!.Value, 6);
+        Assert.Equal("A", Assert.Single(provider.GetMeasurement(16150).Markers).Name);
     }
 
     [Fact]

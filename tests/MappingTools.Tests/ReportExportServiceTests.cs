@@ -27,12 +27,12 @@ public class ReportExportServiceTests : IDisposable
     }
 
     /// <summary>
-    /// Opens a ZDR file with RL 30, 55 and 80 and answers the selected-job request as
+    /// Opens a ZDR file with RL 30, 55 and 90 and answers the selected-job request as
     /// DataViewModel does.
     /// </summary>
     private async Task SelectZdrJobAsync()
     {
-        SampleData.CreateZmdf(_sandbox.File("run.zmdf"), 30, 55, 80);
+        SampleData.CreateZmdf(_sandbox.File("run.zmdf"), 30, 55, 90);
         var openDatabaseService = _sandbox.Get<IOpenDatabaseService>();
         var database = (await openDatabaseService.OpenAsync(_sandbox.File("run.zmdf"))).Single();
         await openDatabaseService.CopyDatabaseToTempAsync(database.TempId);
@@ -75,7 +75,10 @@ public class ReportExportServiceTests : IDisposable
         Assert.Contains("B12", page.Text);
         Assert.DoesNotContain("North", page.Text);
         Assert.Contains("55.0", page.Text);
-        Assert.Contains("80.0", page.Text);
+        Assert.Contains("90.0", page.Text);
+        // The stored 50 m/s in the default unit km/h.
+        Assert.Contains("Speed (km/h)", page.Text);
+        Assert.Contains("180.0", page.Text);
         Assert.Equal(1, page.Images);
     }
 
@@ -88,7 +91,7 @@ public class ReportExportServiceTests : IDisposable
 
         Assert.Contains("55.0", page.Text);
         Assert.DoesNotContain("30.0", page.Text);
-        Assert.DoesNotContain("80.0", page.Text);
+        Assert.DoesNotContain("90.0", page.Text);
     }
 
     [Fact]
