@@ -78,6 +78,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IMeasurementService, MeasurementService>();
         services.AddSingleton<IOpenDatabaseService, OpenDatabaseService>();
         services.AddSingleton<IGeometryInfoService, GeometryInfoService>();
+        services.AddSingleton<IColumnHelperService, ColumnHelperService>();
         services.AddSingleton<IImportZdrService, ImportZdrService>();
         services.AddSingleton<IProfileService, ProfileService>();
         services.AddSingleton<IReportExportService, ReportExportService>();
@@ -85,6 +86,7 @@ public class Sandbox : IDisposable
         services.AddSingleton<IExcelExportService, ExcelExportService>();
         services.AddSingleton<DataBaseViewModel>();
         services.AddTransient<CopyViewModel>();
+        services.AddSingleton<DetailsViewModel>();
         Provider = services.BuildServiceProvider();
     }
 

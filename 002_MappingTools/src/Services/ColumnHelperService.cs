@@ -285,6 +285,44 @@ public class ColumnHelperService : IColumnHelperService
     }
 
     /// <summary>
+    /// Get air temperature in the unit of the temperature column name
+    /// </summary>
+    /// <param name="celsius">Air temperature as stored, in °C</param>
+    /// <returns>Air temperature in °C, or in °F rounded to two decimals</returns>
+    public double? GetAirTemperature(double? celsius)
+    {
+        // The same branches as GetAirTemperatureColumnName: only the setting value 1 keeps °C.
+        if (celsius == null || Settings.Default.TemperatureUnit == 1)
+        {
+            return celsius;
+        }
+        return Math.Round(celsius.Value * 9 / 5 + 32, 2);
+    }
+
+    /// <summary>
+    /// Get speed in the unit of the speed column name
+    /// </summary>
+    /// <param name="metresPerSecond">Speed as stored, in m/s</param>
+    /// <returns>Speed in m/s, or in km/h or mph rounded to two decimals</returns>
+    public double? GetSpeed(double? metresPerSecond)
+    {
+        if (metresPerSecond == null)
+        {
+            return null;
+        }
+        // The same branches as GetSpeedColumnName; a mile per hour is 0.44704 m/s.
+        switch (Settings.Default.SpeedUnit)
+        {
+            case 1:
+                return Math.Round(metresPerSecond.Value * 3.6, 2);
+            case 2:
+                return metresPerSecond;
+            default:
+                return Math.Round(metresPerSecond.Value / 0.44704, 2);
+        }
+    }
+
+    /// <summary>
     /// Get distance column name by user configuration, km, m or mi
     /// </summary>
     /// <param name="name">Base name for the distance column</param>

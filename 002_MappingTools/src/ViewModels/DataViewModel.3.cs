@@ -157,13 +157,27 @@ public partial class DataViewModel : BaseViewModel
             switch (SelectedJob.DeviceType)
             {
                 case "ZRM":
-                    // The measurements are copied into a List<object> so that one reply type
-                    // carries either device's rows. The job is paired with them so the exporter
-                    // knows which list type it got.
-                    message.Reply(new Tuple<SelectedJob, List<object>>(SelectedJob, new List<object>(_selectedMeasurementsZrm)));
+                    // The measurements are read again into a List<object> so that one reply type
+                    // carries either device's rows, with the air temperature in °C as stored: the
+                    // grid's rows hold it in the display unit, and the exporter converts it
+                    // itself. The job is paired with them so the exporter knows which list type
+                    // it got.
+                    var setsZrm = _selectedMeasurementsZrm!.Select(c => c.MeasurementSetID!.Value).ToList();
+                    message.Reply(new Tuple<SelectedJob, List<object>>(SelectedJob, Task.Run(async () =>
+                    {
+                        var list = new List<object>();
+                        foreach (var id in setsZrm) list.Add(await _measurementService.GetMeasurementZrmAsync(id));
+                        return list;
+                    }).GetAwaiter().GetResult()));
                     break;
                 default:
-                    message.Reply(new Tuple<SelectedJob, List<object>>(SelectedJob, new List<object>(_selectedMeasurementsZrs)));
+                    var setsZrs = _selectedMeasurementsZrs!.Select(c => c.MeasurementSetID!.Value).ToList();
+                    message.Reply(new Tuple<SelectedJob, List<object>>(SelectedJob, Task.Run(async () =>
+                    {
+                        var list = new List<object>();
+                        foreach (var id in setsZrs) list.Add(await _measurementService.GetMeasurementZrsAsync(id));
+                        return list;
+                    }).GetAwaiter().GetResult()));
                     break;
             }
         }
@@ -238,6 +252,7 @@ public partial class DataViewModel : BaseViewModel
                         var m = await _measurementService.GetMeasurementZrmAsync(SelectedMeasurementZrm.MeasurementSetID!.Value);
                         if (m != null)
                         {
+                            m.AirTemperature = _columnHelperService.GetAirTemperature(m.AirTemperature);
                             // IndexOf is looked up after the await, because the list may have
                             // changed while the record was loading. -1 means the row was removed
                             // in the meantime, and the fresh record is then dropped.
@@ -271,6 +286,7 @@ public partial class DataViewModel : BaseViewModel
                         var m = await _measurementService.GetMeasurementZrsAsync(SelectedMeasurementZrs.MeasurementSetID!.Value);
                         if (m != null)
                         {
+                            m.AirTemperature = _columnHelperService.GetAirTemperature(m.AirTemperature);
                             var index = MeasurementsZrs.IndexOf(SelectedMeasurementZrs);
                             if (index != -1)
                             {

@@ -256,6 +256,13 @@ public partial class DataViewModel : BaseViewModel
             // copied into the collection before the database is closed.
             await _dataBaseProviderZdr.OpenAsync(databaseTempFileName);
             var list = _measurementService.GetMeasurementsZdr((DistanceUnit)Settings.Default.DistanceUnit);
+            // The grid's copies show temperature and speed in the units of their headings; the
+            // exports read their own values from the service.
+            foreach (var measurement in list)
+            {
+                measurement.Temperature = _columnHelperService.GetAirTemperature(measurement.Temperature);
+                measurement.Speed = _columnHelperService.GetSpeed(measurement.Speed);
+            }
             HasNoMeasurements = !list.Any();
             MeasurementsZdr = new ObservableCollection<MeasurementZdr>(list);
             await _dataBaseProviderZdr.CloseAsync();
@@ -293,6 +300,8 @@ public partial class DataViewModel : BaseViewModel
                 DataMode = DataMode.Zrm;
                 await Task.Delay(50);
                 var list = await _measurementService.GetMeasurementsZrmAsync(SelectedJob.JobId);
+                // The grid's copies show the air temperature in the unit of its heading.
+                list.ForEach(c => c.AirTemperature = _columnHelperService.GetAirTemperature(c.AirTemperature));
                 HasNoMeasurements = !list.Any();
                 MeasurementsZrm = new ObservableCollection<MeasurementZrm>(list);
 
@@ -310,6 +319,7 @@ public partial class DataViewModel : BaseViewModel
                 DataMode = DataMode.Zrs;
                 await Task.Delay(50);
                 var list = await _measurementService.GetMeasurementsZrsAsync(SelectedJob.JobId);
+                list.ForEach(c => c.AirTemperature = _columnHelperService.GetAirTemperature(c.AirTemperature));
                 HasNoMeasurements = !list.Any();
                 MeasurementsZrs = new ObservableCollection<MeasurementZrs>(list);
 

@@ -1177,6 +1177,8 @@ namespace MappingTools.ViewModels
                 return;
             }
             var measurements = await _measurementService.GetMeasurementsBySetZrmAsync(SelectedMeasurementZrm.MeasurementSetID.Value);
+            // The details show the air temperature in the unit of its heading.
+            measurements.ForEach(c => c.AirTemperature = _columnHelperService.GetAirTemperature(c.AirTemperature));
             MeasurementsDetailZrm = new ObservableCollection<MeasurementDetailZrm>(measurements);
         }
 
@@ -1194,7 +1196,15 @@ namespace MappingTools.ViewModels
             await _dataBaseProviderZdr.OpenAsync(filePath);
             // Position is cast to int for the lookup, so any fractional part is dropped. Distances
             // come in the unit stored in the application settings.
-            SelectedMeasurementDetailZdr = _measurementService.GetMeasurementZdr((int)SelectedMeasurementZdr.Position.Value, (DistanceUnit)Settings.Default.DistanceUnit);
+            var detail = _measurementService.GetMeasurementZdr((int)SelectedMeasurementZdr.Position.Value, (DistanceUnit)Settings.Default.DistanceUnit);
+            // Temperature and speed are shown in the units of the grid's headings; no measurement
+            // at the position gives null.
+            if (detail != null)
+            {
+                detail.Temperature = _columnHelperService.GetAirTemperature(detail.Temperature);
+                detail.Speed = _columnHelperService.GetSpeed(detail.Speed);
+            }
+            SelectedMeasurementDetailZdr = detail;
             MeasurementHeaderZdr = _measurementService.GetMeasurementHeaderZdr();
             // If an exception occurs above, this close is skipped.
             await _dataBaseProviderZdr.CloseAsync();
@@ -1366,6 +1376,7 @@ namespace MappingTools.ViewModels
                 return;
             }
             var measurements = await _measurementService.GetMeasurementsBySetZrsAsync(SelectedMeasurementZrs.MeasurementSetID.Value);
+            measurements.ForEach(c => c.AirTemperature = _columnHelperService.GetAirTemperature(c.AirTemperature));
             MeasurementsDetailZrs = new ObservableCollection<MeasurementDetailZrs>(measurements);
         }
 

@@ -29,6 +29,13 @@ public interface IColumnHelperService
     string GetSpeedColumnName();
 
     /// <summary>
+    /// A stored air temperature (°C) and a stored speed (m/s) in the units the two headings name.
+    /// </summary>
+    double? GetAirTemperature(double? celsius);
+
+    double? GetSpeed(double? metresPerSecond);
+
+    /// <summary>
     /// The passed name is combined with the current distance unit by the implementer.
     /// </summary>
     string GetDistanceColumnName(string name);
