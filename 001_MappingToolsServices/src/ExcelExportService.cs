@@ -174,7 +174,17 @@ namespace MappingTools.Services
                         {
                             return Failed("Es sind keine Messungen ausgewählt.");
                         }
-                        jobs.Add(selected.Response);
+                        // The data view's rows show the air temperature in the display unit, so
+                        // the selected sets are read again as stored, in the order selected.
+                        var rows = new List<object>();
+                        _databaseProvider.OpenDatabase(Path.Combine(selected.Response.Item1.TempPath, selected.Response.Item1.Filename));
+                        foreach (var row in selected.Response.Item2)
+                        {
+                            rows.Add(row is MeasurementZrm zrm
+                                ? await _measurementService.GetMeasurementZrmAsync(zrm.MeasurementSetID!.Value)
+                                : await _measurementService.GetMeasurementZrsAsync(((MeasurementZrs)row).MeasurementSetID!.Value));
+                        }
+                        jobs.Add(new Tuple<SelectedJob, List<object>>(selected.Response.Item1, rows));
                         break;
                     case ExcelExportUnit.JobsAll:
                         var checkedJobs = WeakReferenceMessenger.Default.Send(new ExportExcelGetSelectedJobsMessage());

@@ -122,14 +122,18 @@ public class ExcelExportServiceTests : IDisposable
         Assert.Equal("AirTemperature\tLocation", lines[0]);
         Assert.Equal(new[] { "10,5\tDepot", "21\tTown", "21\tTown", "21\tTown" }, lines.Skip(1).OrderBy(l => l, StringComparer.Ordinal));
 
-        // The data view's job is open again after the other jobs were read.
+        // The data view's job is open again after the other jobs were read; its row shows 10.5 °C
+        // in °F, and the export converts the stored value once.
         _sandbox.Get<ISettingsService>().SetAndSave("DecimalSeparatorUnit", (int)DecimalSeparatorUnit.Dot);
+        _sandbox.Get<ISettingsService>().SetAndSave("TemperatureUnit", (int)TemperatureUnit.Fahrenheit);
         var measurements = await _sandbox.Get<IMeasurementService>().GetMeasurementsZrmAsync(_job.JobId);
-        _selectedMeasurements = new List<object> { measurements.Single(m => m.Location == "Depot") };
+        var depot = measurements.Single(m => m.Location == "Depot");
+        depot.AirTemperature = 50.9;
+        _selectedMeasurements = new List<object> { depot };
         (success, message) = await Service.ExportZrmAsync(Mode(ExcelExportUnit.JobSelected), settings, false, false, false, target);
 
         Assert.True(success, message);
-        Assert.Equal(new[] { "AirTemperature\tLocation", "10.5\tDepot" }, File.ReadAllLines(target));
+        Assert.Equal(new[] { "AirTemperature\tLocation", "50.9\tDepot" }, File.ReadAllLines(target));
     }
 
     [Fact]

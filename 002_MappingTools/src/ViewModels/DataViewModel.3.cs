@@ -238,6 +238,7 @@ public partial class DataViewModel : BaseViewModel
                         var m = await _measurementService.GetMeasurementZrmAsync(SelectedMeasurementZrm.MeasurementSetID!.Value);
                         if (m != null)
                         {
+                            m.AirTemperature = _columnHelperService.GetAirTemperature(m.AirTemperature);
                             // IndexOf is looked up after the await, because the list may have
                             // changed while the record was loading. -1 means the row was removed
                             // in the meantime, and the fresh record is then dropped.
@@ -271,6 +272,7 @@ public partial class DataViewModel : BaseViewModel
                         var m = await _measurementService.GetMeasurementZrsAsync(SelectedMeasurementZrs.MeasurementSetID!.Value);
                         if (m != null)
                         {
+                            m.AirTemperature = _columnHelperService.GetAirTemperature(m.AirTemperature);
                             var index = MeasurementsZrs.IndexOf(SelectedMeasurementZrs);
                             if (index != -1)
                             {
