@@ -49,24 +49,37 @@ namespace MappingTools.Services
             }
         }
 
-        public async Task<List<MeasurementZrm>> GetMeasurementsZrmAsync(Guid jobId)
+        public Task<List<MeasurementZrm>> GetMeasurementsZrmAsync(Guid jobId)
+        {
+            return GetSetsAsync(jobId, GetMeasurementZrmAsync, c => c.DateTime, "ZRM");
+        }
+
+        public Task<List<MeasurementZrs>> GetMeasurementsZrsAsync(Guid jobId)
+        {
+            return GetSetsAsync(jobId, GetMeasurementZrsAsync, c => c.DateTime, "ZRS");
+        }
+
+        /// <summary>
+        /// One row per set of the job that has measurements, in time order.
+        /// </summary>
+        private async Task<List<T>> GetSetsAsync<T>(Guid jobId, Func<Guid, Task<T>> getSet, Func<T, DateTime?> dateTime, string deviceType)
         {
             try
             {
-                var measurements = new List<MeasurementZrm>();
+                var measurements = new List<T>();
                 foreach (var set in await _databaseProvider.GetMeasurementSetsAsync(jobId))
                 {
-                    var measurement = await GetMeasurementZrmAsync(set.MeasurementSetID);
+                    var measurement = await getSet(set.MeasurementSetID);
                     if (measurement != null)
                     {
                         measurements.Add(measurement);
                     }
                 }
-                return measurements.OrderBy(c => c.DateTime).ToList();
+                return measurements.OrderBy(dateTime).ToList();
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex, "Failed to retrieve ZRM measurements. JobId: {JobId}", jobId);
+                _logger.LogError(ex, "Failed to retrieve {DeviceType} measurements. JobId: {JobId}", deviceType, jobId);
                 throw;
             }
         }
@@ -184,28 +197,6 @@ namespace MappingTools.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to retrieve ZRM measurements of set. MeasurementSetId: {MeasurementSetId}", measurementSetId);
-                throw;
-            }
-        }
-
-        public async Task<List<MeasurementZrs>> GetMeasurementsZrsAsync(Guid jobId)
-        {
-            try
-            {
-                var measurements = new List<MeasurementZrs>();
-                foreach (var set in await _databaseProvider.GetMeasurementSetsAsync(jobId))
-                {
-                    var measurement = await GetMeasurementZrsAsync(set.MeasurementSetID);
-                    if (measurement != null)
-                    {
-                        measurements.Add(measurement);
-                    }
-                }
-                return measurements.OrderBy(c => c.DateTime).ToList();
-            }
-            catch (Exception ex)
-            {
-                _logger.LogError(ex, "Failed to retrieve ZRS measurements. JobId: {JobId}", jobId);
                 throw;
             }
         }
