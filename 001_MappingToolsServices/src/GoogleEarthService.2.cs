@@ -130,9 +130,9 @@ namespace MappingTools.Services
             var profileGeo2Id = _settingsService.Get("Profile_Zrm_1", Guid.Empty);
             var profileGeo3Id = _settingsService.Get("Profile_Zrm_2", Guid.Empty);
 
-            var profileGeo1 = await _profileService.GetAsync(profileGeo1Id);
-            var profileGeo2 = await _profileService.GetAsync(profileGeo2Id);
-            var profileGeo3 = await _profileService.GetAsync(profileGeo3Id);
+            var profileGeo1 = await GetProfileOrDefaultAsync(profileGeo1Id);
+            var profileGeo2 = await GetProfileOrDefaultAsync(profileGeo2Id);
+            var profileGeo3 = await GetProfileOrDefaultAsync(profileGeo3Id);
 
             // Styles are registered before any placemark is built. Every placemark's StyleUrl
             // points to a style id created here, so the ids must match what GetStyle returns.
@@ -466,9 +466,9 @@ namespace MappingTools.Services
             var profileGeo2Id = _settingsService.Get("Profile_Zrs_1", Guid.Empty);
             var profileGeo3Id = _settingsService.Get("Profile_Zrs_2", Guid.Empty);
 
-            var profileGeo1 = await _profileService.GetAsync(profileGeo1Id);
-            var profileGeo2 = await _profileService.GetAsync(profileGeo2Id);
-            var profileGeo3 = await _profileService.GetAsync(profileGeo3Id);
+            var profileGeo1 = await GetProfileOrDefaultAsync(profileGeo1Id);
+            var profileGeo2 = await GetProfileOrDefaultAsync(profileGeo2Id);
+            var profileGeo3 = await GetProfileOrDefaultAsync(profileGeo3Id);
 
             // Profiles that share rule style names only register those styles once. The first
             // profile processed defines the colours for that name.
@@ -699,6 +699,21 @@ namespace MappingTools.Services
             Zrs,
             Zdr
         }
+
+        private async Task<Profile> GetProfileOrDefaultAsync(Guid profileId)
+        {
+            var profile = await _profileService.GetAsync(profileId);
+            if (profile == null)
+            {
+                profile = _profileService.GetDefault();
+                foreach (var rule in profile.Rules)
+                {
+                    rule.SetParent(profile);
+                }
+            }
+            return profile;
+        }
+
         /// <summary>
         /// Creates three entries for each profile rule, ordered by rule Order: a "_Default" style,
         /// a "_Hover" style, and a style map. The style map's id is the bare style name, and it

@@ -143,6 +143,21 @@ public class GoogleEarthServiceTests : IDisposable
     }
 
     [Fact]
+    public async Task ZrmProfileThatNoLongerExistsColoursByTheDefaultProfile()
+    {
+        var sample = SampleData.CreateZsdf(_sandbox.File("road.zsdf"), "ZRM", 2, "Job A");
+        var (_, job) = await OpenZsdfAsync(sample.FileName, "Zrm");
+        _sandbox.Get<ISettingsService>().Set("Profile_Zrm_0", Guid.NewGuid());
+        var sets = await _sandbox.Get<IMeasurementService>().GetMeasurementsZrmAsync(job.JobId);
+
+        string kmz = _sandbox.File("road.kmz");
+        Assert.True(await Export.CreateKmzFileForZrmAsync(kmz, job.JobId, job.TempId, "ROAD_PICS", true, false, false, false, null!, false, KmlPictureMode.Small));
+
+        using var archive = ZipFile.OpenRead(kmz);
+        Assert.Equal(sets.Select(m => (m.GPSLong!.Value, m.GPSLat!.Value, "ffff5b4f")), Placemarks(ReadKml(archive), "RL"));
+    }
+
+    [Fact]
     public async Task JobWithoutGpsGivesNoPlacemarks()
     {
         var sample = SampleData.CreateZsdf(_sandbox.File("road.zsdf"), "ZRM", 2, "Job A");
