@@ -116,9 +116,9 @@ namespace MappingTools.Services
             Guid profileGeo2Id = _settingsService.Get("Profile_Zrm_1", Guid.Empty);
             Guid profileGeo3Id = _settingsService.Get("Profile_Zrm_2", Guid.Empty);
 
-            Profile? profileGeo1 = await _profileService.GetAsync(profileGeo1Id);
-            Profile? profileGeo2 = await _profileService.GetAsync(profileGeo2Id);
-            Profile? profileGeo3 = await _profileService.GetAsync(profileGeo3Id);
+            Profile? profileGeo1 = GetProfileOrDefault(await _profileService.GetAsync(profileGeo1Id));
+            Profile? profileGeo2 = GetProfileOrDefault(await _profileService.GetAsync(profileGeo2Id));
+            Profile? profileGeo3 = GetProfileOrDefault(await _profileService.GetAsync(profileGeo3Id));
 
             // Styles for all three profiles are registered even when a geometry is disabled. Rule
             // names shared between profiles are written only once.
@@ -416,9 +416,9 @@ namespace MappingTools.Services
             Guid profileGeo2Id = _settingsService.Get("Profile_Zrs_1", Guid.Empty);
             Guid profileGeo3Id = _settingsService.Get("Profile_Zrs_2", Guid.Empty);
 
-            Profile? profileGeo1 = await _profileService.GetAsync(profileGeo1Id);
-            Profile? profileGeo2 = await _profileService.GetAsync(profileGeo2Id);
-            Profile? profileGeo3 = await _profileService.GetAsync(profileGeo3Id);
+            Profile? profileGeo1 = GetProfileOrDefault(await _profileService.GetAsync(profileGeo1Id));
+            Profile? profileGeo2 = GetProfileOrDefault(await _profileService.GetAsync(profileGeo2Id));
+            Profile? profileGeo3 = GetProfileOrDefault(await _profileService.GetAsync(profileGeo3Id));
 
             AddStylesForProfileAsync(profileGeo1, kmlDocument, BalloonTemplateType.Zrs);
             AddStylesForProfileAsync(profileGeo2, kmlDocument, BalloonTemplateType.Zrs);
@@ -617,6 +617,20 @@ namespace MappingTools.Services
         /// styles expect.
         /// </summary>
         private enum BalloonTemplateType { Zrm, Zrs, Zdr }
+
+        /// <summary>
+        /// Returns the given profile, or the default profile with its rules attached when none is
+        /// given.
+        /// </summary>
+        private Profile GetProfileOrDefault(Profile? profile)
+        {
+            if (profile != null)
+                return profile;
+            Profile fallback = _profileService.GetDefault();
+            foreach (var rule in fallback.Rules)
+                rule.SetParent(fallback);
+            return fallback;
+        }
 
         /// <summary>
         /// For every profile rule, this registers a normal style, a hover style, and a StyleMap
