@@ -192,7 +192,9 @@ namespace MappingTools.Services
                 _logger.LogDebug("Processed Line 1 data points. Count: {Count}", dataPointsL1.Count);
 
                 // Save Line 1
-                var fileNameL1 = filename.ToLowerInvariant().Replace(".xls", "_L1.zmdf");
+                var fileNameL1 = filename.ToLowerInvariant().Contains(".xls")
+                    ? filename.ToLowerInvariant().Replace(".xls", "_L1.zmdf")
+                    : Path.ChangeExtension(filename.ToLowerInvariant(), null) + "_L1.zmdf";
                 // The output name is the lowercased source path with ".xls" replaced.
                 // "C:\Data\Run.XLS" becomes "c:\data\run_L1.zmdf".
                 var saveSuccess = Save(fileNameL1, metaZdr6020, dataPointsL1);
@@ -225,7 +227,9 @@ namespace MappingTools.Services
                     {
                         _logger.LogDebug("Processed Line 2 data points. Count: {Count}", dataPointsL2.Count);
                         
-                        var fileNameL2 = filename.ToLowerInvariant().Replace(".xls", "_L2.zmdf");
+                        var fileNameL2 = filename.ToLowerInvariant().Contains(".xls")
+                            ? filename.ToLowerInvariant().Replace(".xls", "_L2.zmdf")
+                            : Path.ChangeExtension(filename.ToLowerInvariant(), null) + "_L2.zmdf";
                         var saveSuccessL2 = Save(fileNameL2, metaZdr6020, dataPointsL2);
                         
                         result.Lines.Add(new ImportZdrLine
@@ -253,7 +257,9 @@ namespace MappingTools.Services
                     {
                         _logger.LogDebug("Processed Line 3 data points. Count: {Count}", dataPointsL3.Count);
                         
-                        var fileNameL3 = filename.ToLowerInvariant().Replace(".xls", "_L3.zmdf");
+                        var fileNameL3 = filename.ToLowerInvariant().Contains(".xls")
+                            ? filename.ToLowerInvariant().Replace(".xls", "_L3.zmdf")
+                            : Path.ChangeExtension(filename.ToLowerInvariant(), null) + "_L3.zmdf";
                         var saveSuccessL3 = Save(fileNameL3, metaZdr6020, dataPointsL3);
                         
                         result.Lines.Add(new ImportZdrLine
