@@ -204,11 +204,11 @@ public class OpenDatabaseService : IOpenDatabaseService
                         newInfo.OpenJobs.Add(newJob);
                     }
                     
-                    // newInfo is not in the list yet, so this lookup by TempId misses and only
-                    // logs a warning; the file is copied on a later reopen.
+                    // newInfo is added to the cached list first so the lookup by TempId finds it.
+                    currentList.Add(newInfo);
+                    _cachedOpenDatabases = currentList;
                     await CopyDatabaseToTempAsync(newInfo.TempId, true);
                     
-                    currentList.Add(newInfo);
                     _logger.LogInformation("ZSDF database opened successfully. FileName: {FileName}, JobCount: {JobCount}", filename, jobs.Count);
                 }
                 
@@ -344,9 +344,10 @@ public class OpenDatabaseService : IOpenDatabaseService
                         
                         newInfo.OpenJobs.Add(newJob);
                         
+                        currentList.Add(newInfo);
+                        _cachedOpenDatabases = currentList;
                         await CopyDatabaseToTempAsync(newInfo.TempId, true);
                         
-                        currentList.Add(newInfo);
                         _logger.LogInformation("ZMDF database opened successfully. FileName: {FileName}, InfoId: {InfoId}", filename, info.InfoID);
                     }
                     
