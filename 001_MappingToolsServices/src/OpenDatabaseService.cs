@@ -206,8 +206,9 @@ public class OpenDatabaseService : IOpenDatabaseService
                         openJob.SetParent(newInfo);
                         newInfo.OpenJobs.Add(openJob);
                     }
-                    await CopyDatabaseToTempAsync(newInfo.TempId);
                     currentList.Add(newInfo);
+                    _cachedOpenDatabases = currentList;
+                    await CopyDatabaseToTempAsync(newInfo.TempId);
                     _logger.LogInformation("ZSDF database opened successfully. FileName: {FileName}, JobCount: {JobCount}", filename, jobs.Count);
                 }
 
@@ -344,8 +345,9 @@ public class OpenDatabaseService : IOpenDatabaseService
                         }
                         openJob.SetParent(newInfo);
                         newInfo.OpenJobs.Add(openJob);
-                        await CopyDatabaseToTempAsync(newInfo.TempId);
                         currentList.Add(newInfo);
+                        _cachedOpenDatabases = currentList;
+                        await CopyDatabaseToTempAsync(newInfo.TempId);
                         _logger.LogInformation("ZMDF database opened successfully. FileName: {FileName}, InfoId: {InfoId}", filename, info.InfoID);
                     }
 

@@ -26,6 +26,8 @@ public class OpenDatabaseServiceTests : IDisposable
         Assert.Equal("ZRM", database.DeviceType);
         Assert.Equal(new[] { "Job A", "Job B" }, database.OpenJobs.Select(j => j.Name).OrderBy(n => n));
         Assert.Equal(sample.Jobs.Select(j => j.JobId).OrderBy(g => g), database.OpenJobs.Select(j => j.JobId).OrderBy(g => g));
+        // Opening a database that was not listed copies it to temp at once.
+        Assert.True(File.Exists(database.FullTempFilename));
         await service.CopyDatabaseToTempAsync(database.TempId);
         Assert.True(File.Exists(database.FullTempFilename));
 
