@@ -142,10 +142,10 @@ namespace MappingTools.Services
             // missing, the default profile's id is used.
             var profileId = _settingsService.Get<Guid>($"Profile_Zrm_{geoValue}", Guid.Parse("{63CA9886-87C9-473B-8DEB-51F14B390AE1}"));
 
-            // An unknown or stale profile id falls back to the first cached profile. First()
-            // throws when the cache is still empty after loading, for example when the file is
-            // missing, blank or holds an empty list.
-            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.First();
+            // An unknown or stale profile id falls back to the first cached profile, or to the
+            // default profile when the cache is still empty after loading, for example when the
+            // file is missing, blank or holds an empty list.
+            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.FirstOrDefault() ?? GetDefaultProfile();
             // A value matches a rule when LowerValue <= value < UpperValue, and the first matching
             // rule in list order wins. With the default profile, 50 falls in [50,100), not [1,50).
             var rule = profile.Rules.FirstOrDefault(x => value >= x.LowerValue && value < x.UpperValue);
@@ -169,7 +169,7 @@ namespace MappingTools.Services
                 _cachedProfiles = GetProfiles();
             }
 
-            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.First();
+            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.FirstOrDefault() ?? GetDefaultProfile();
             var rule = profile.Rules.FirstOrDefault(x => value >= x.LowerValue && value < x.UpperValue);
 
             rule ??= value <= 0
@@ -190,7 +190,7 @@ namespace MappingTools.Services
             // "Profile_Zrs_3".
             var profileId = _settingsService.Get<Guid>($"Profile_Zrs_{geoValue}", Guid.Parse("{63CA9886-87C9-473B-8DEB-51F14B390AE1}"));
 
-            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.First();
+            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.FirstOrDefault() ?? GetDefaultProfile();
             var rule = profile.Rules.FirstOrDefault(x => value >= x.LowerValue && value < x.UpperValue);
 
             rule ??= value <= 0
@@ -207,7 +207,7 @@ namespace MappingTools.Services
                 _cachedProfiles = GetProfiles();
             }
 
-            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.First();
+            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.FirstOrDefault() ?? GetDefaultProfile();
             var rule = profile.Rules.FirstOrDefault(x => value >= x.LowerValue && value < x.UpperValue);
 
             rule ??= value <= 0
@@ -227,7 +227,7 @@ namespace MappingTools.Services
             // This lookup takes a single setting key, not one per geoValue.
             var profileId = _settingsService.Get<Guid>("Profile_Zdr", Guid.Parse("{63CA9886-87C9-473B-8DEB-51F14B390AE1}"));
 
-            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.First();
+            var profile = _cachedProfiles.FirstOrDefault(c => c.Id == profileId) ?? _cachedProfiles.FirstOrDefault() ?? GetDefaultProfile();
             var rule = profile.Rules.FirstOrDefault(x => value >= x.LowerValue && value < x.UpperValue);
 
             rule ??= value <= 0

@@ -16,6 +16,8 @@ public class ProfileServiceTests : IDisposable
         // At startup the list of open databases creates the program's folder that holds profiles.json.
         await _sandbox.Get<IOpenDatabaseService>().GetAsync();
         var service = _sandbox.Get<IProfileService>();
+        // Before profiles.json is written, values take the standard profile's colours.
+        Assert.Equal("#FF7C92FF", service.GetColorForValueZrm(1, 75));
         var custom = service.Create("Custom");
         custom.Rules.Clear();
         custom.Rules.Add(new ProfileRule { Order = 0, LowerValue = 0, UpperValue = 10, IsMin = true, BackgroundColor = "#FF000001" });
