@@ -278,6 +278,8 @@ public partial class App : Application
         var openDatabaseService = (IOpenDatabaseService?)ServiceProvider.GetService(typeof(IOpenDatabaseService));
         if (openDatabaseService != null)
         {
+            // Held open while the async check runs; the window is closed again after cleanup.
+            e.Cancel = true;
             var hasChanges = await openDatabaseService.HasChangesAsync();
             if (hasChanges)
             {
@@ -328,6 +330,12 @@ public partial class App : Application
         }
         
         _logger?.LogInformation("Application shutdown completed");
+
+        if (e.Cancel && sender is Window window)
+        {
+            window.Closing -= MainWindowOnClosing;
+            window.Close();
+        }
     }
     
     /// <summary>
