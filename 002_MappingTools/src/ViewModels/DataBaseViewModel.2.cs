@@ -708,6 +708,10 @@ namespace MappingTools.ViewModels
                     var decimalSeparatorUnit = _settingsService.Get("DecimalSeparatorUnit", Core.Models.DecimalSeparatorUnit.Both);
 
                     var (success, errorMessage) = await _excelExportService.ExportZdrAsync(filename);
+                    if (!success)
+                    {
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, errorMessage ?? "Error exporting ZDR data."));
+                    }
                 }
             });
         }
