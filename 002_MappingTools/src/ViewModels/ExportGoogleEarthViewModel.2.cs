@@ -186,7 +186,7 @@ public partial class ExportGoogleEarthViewModel : BaseViewModel
 
         if (this.SelectedDatabase is not null || this.SelectedJob is not null)
         {
-            this.Info = string.Format(Text.Export_GoogleEarth_Info, this.SelectedJob.Name, SelectedDatabase.Filename);
+            this.Info = string.Format(Text.Export_GoogleEarth_Info, this.SelectedJob?.Name, SelectedDatabase.Filename);
             this.IsZdr = this.SelectedDatabase.DeviceType == "ZDR";
             this.PictureModes = new ObservableCollection<PictureMode>(UnitGenerator.GetPictureModes());
             this.SelectedPictureMode = this.PictureModes.FirstOrDefault();
