@@ -140,8 +140,9 @@ public partial class ExportGoogleEarthViewModel(
                     WeakReferenceMessenger.Default.Send<CloseExportGoogleEarthMessage>();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, ex.Message));
             }
 
             // Reached after success, failure and caught exceptions alike, so the busy state is
