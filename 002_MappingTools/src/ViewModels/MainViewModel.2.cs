@@ -693,7 +693,7 @@ public partial class MainViewModel : BaseViewModel
     {
         // The flag is checked before SelectedDatabase is dereferenced, and && stops there when the
         // flag is false.
-        if (MenuSaveDatabaseEnabled && SelectedDatabase.HasChanges)
+        if (MenuSaveDatabaseEnabled && SelectedDatabase != null && SelectedDatabase.HasChanges)
         {
             await SaveOpenDatabaseAsync(SelectedDatabase);
 
