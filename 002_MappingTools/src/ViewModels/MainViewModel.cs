@@ -271,6 +271,7 @@ namespace MappingTools.ViewModels
                         // that selection is cleared too, so those commands cannot act on it.
                         if (SelectedDatabase != null && SelectedJob != null && SelectedDatabase.TempId == SelectedDatabaseEx.TempId && SelectedJob.JobId == SelectedJobEx.JobId)
                         {
+                            MenuSaveDatabaseEnabled = false;
                             SelectedDatabase = null;
                             SelectedJob = null;
                         }
@@ -294,6 +295,7 @@ namespace MappingTools.ViewModels
 
                         if (SelectedDatabase != null && SelectedDatabase.TempId == SelectedDatabaseEx.TempId)
                         {
+                            MenuSaveDatabaseEnabled = false;
                             SelectedDatabase = null;
                             SelectedJob = null;
                         }
