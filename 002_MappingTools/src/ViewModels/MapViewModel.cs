@@ -91,36 +91,36 @@ namespace MappingTools.ViewModels
         [RelayCommand]
         public void MeasurementSelected(SelectionChangedEventArgs args)
         {
-            // When both removed and added items are present, the removed item is reported, not the
-            // newly added one; only the first item of either list is used.
-            if (args.RemovedItems != null && args.RemovedItems.Count > 0)
+            // When both removed and added items are present, the newly added item is reported, not
+            // the removed one; only the first item of either list is used.
+            if (args.AddedItems != null && args.AddedItems.Count > 0)
             {
                 // Cast throws if the selector holds items of another type, so this command must
                 // only be bound to a selector over Measurements.
-                var removedItem = (args.RemovedItems.Cast<MapMeasurement>()).First();
-                WeakReferenceMessenger.Default.Send(new MapMeasurementSelectedByMapMessage(removedItem.MeasurementID));
-            }
-            else if (args.AddedItems != null && args.AddedItems.Count > 0)
-            {
                 var addedItem = (args.AddedItems.Cast<MapMeasurement>()).First();
                 WeakReferenceMessenger.Default.Send(new MapMeasurementSelectedByMapMessage(addedItem.MeasurementID));
+            }
+            else if (args.RemovedItems != null && args.RemovedItems.Count > 0)
+            {
+                var removedItem = (args.RemovedItems.Cast<MapMeasurement>()).First();
+                WeakReferenceMessenger.Default.Send(new MapMeasurementSelectedByMapMessage(removedItem.MeasurementID));
             }
         }
 
         [RelayCommand]
         public void MeasurementZdrSelected(SelectionChangedEventArgs args)
         {
-            // Same rule as for plain measurements: a removed item takes precedence over an added
+            // Same rule as for plain measurements: an added item takes precedence over a removed
             // one, and only the first is sent.
-            if (args.RemovedItems != null && args.RemovedItems.Count > 0)
-            {
-                var removedItem = (args.RemovedItems.Cast<MapMeasurementZdr>()).First();
-                WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(removedItem.Postition));
-            }
-            else if (args.AddedItems != null && args.AddedItems.Count > 0)
+            if (args.AddedItems != null && args.AddedItems.Count > 0)
             {
                 var addedItem = (args.AddedItems.Cast<MapMeasurementZdr>()).First();
                 WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(addedItem.Postition));
+            }
+            else if (args.RemovedItems != null && args.RemovedItems.Count > 0)
+            {
+                var removedItem = (args.RemovedItems.Cast<MapMeasurementZdr>()).First();
+                WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(removedItem.Postition));
             }
         }
 
