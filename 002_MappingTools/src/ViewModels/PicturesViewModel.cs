@@ -99,8 +99,7 @@ public partial class PicturesViewModel : BaseViewModel
         // Set after selection, so the flags below override those computed by the change handler.
         PicturesTotalCount = Pictures.Count;
         HasPreviousPicture = false;
-        if (Pictures.Count > 1)
-            HasNextPicture = true;
+        HasNextPicture = Pictures.Count > 1;
     }
 
     /// <summary>
