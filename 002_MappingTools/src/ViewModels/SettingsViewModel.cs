@@ -246,8 +246,8 @@ namespace MappingTools.ViewModels
                 IsLightMode = true;
                 _settingsService.SetAndSave("SelectedStyle", (int)AppTheme.Light);
                 Application.Current.Resources.MergedDictionaries[1].Source = new Uri("Resources/Styles/LightTheme.xaml", UriKind.RelativeOrAbsolute);
-                // Light mode loads the System variation rather than a fixed light preset.
-                Windows11Palette.LoadPreset(Windows11Palette.ColorVariation.System);
+                // Light mode loads the Light variation.
+                Windows11Palette.LoadPreset(Windows11Palette.ColorVariation.Light);
                 WeakReferenceMessenger.Default.Send(new ThemeChangedMessage());
             }
         }
