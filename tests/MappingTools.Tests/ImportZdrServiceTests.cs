@@ -13,7 +13,9 @@ public class ImportZdrServiceTests : IDisposable
     /// A ZDR text export: 18 metadata lines, a tab-separated header, then one row per position
     /// (position in km, date, one RL block, then markers, climate, speed, references and GPS).
     /// </summary>
-    private string WriteExport(string header, params string[] rows)
+    private string WriteExport(string header, params string[] rows) => WriteExportAs("export.xls", header, rows);
+
+    private string WriteExportAs(string name, string header, params string[] rows)
     {
         var lines = new List<string>
         {
@@ -22,7 +24,7 @@ public class ImportZdrServiceTests : IDisposable
             "Client\tCity", "Order\t77", "Order date\t2024-05-01", "Presettings\t-", "", header
         };
         lines.AddRange(rows);
-        string fileName = _sandbox.File("export.xls");
+        string fileName = _sandbox.File(name);
         File.WriteAllLines(fileName, lines);
         return fileName;
     }
@@ -50,6 +52,19 @@ public class ImportZdrServiceTests : IDisposable
         Assert.Equal(new[] { 0d, 16150d }, provider.GetMeasurements().Select(m => m.Position));
         Assert.Equal(10, _sandbox.Get<IMeasurementService>().GetMeasurementZdr(16150, DistanceUnit.Meter).Speed!.Value, 6);
         Assert.Equal("A", Assert.Single(provider.GetMeasurement(16150).Markers).Name);
+    }
+
+    [Fact]
+    public async Task TextExportWithoutXlsInItsNameIsKeptAndGivesAZmdfBesideIt()
+    {
+        string fileName = WriteExportAs("export.txt", Header,
+            "0.000\t2024-05-03 10:00:01\t250\t240\t260\t3.5\t1\t\t20\t55\t36\t\t11.5\t48.1\t11.5\t48.2");
+
+        ImportZdrResult result = await _sandbox.Get<IImportZdrService>().ImportZdrAsync(fileName, DecimalSeparatorUnit.Auto);
+
+        Assert.True(result.Success, result.ErrorMessage);
+        Assert.Equal(_sandbox.File("export_L1.zmdf"), Assert.Single(result.Lines).Filename);
+        Assert.StartsWith("Device\t", File.ReadAllText(fileName));
     }
 
     [Fact]
