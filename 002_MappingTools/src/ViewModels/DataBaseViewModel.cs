@@ -623,7 +623,11 @@ public partial class DataBaseViewModel : BaseViewModel
                 }
 
                 _settingsService.Get<DecimalSeparatorUnit>("DecimalSeparatorUnit", DecimalSeparatorUnit.Comma);
-                await _excelExportService.ExportZdrAsync(selectedFile);
+                var (success, errorMessage) = await _excelExportService.ExportZdrAsync(selectedFile);
+                if (!success)
+                {
+                    WeakReferenceMessenger.Default.Send(new AlertMessage(MappingTools.Properties.Text.Err_Title, errorMessage ?? "Error exporting ZDR data."));
+                }
             }
         });
     }
