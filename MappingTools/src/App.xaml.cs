@@ -45,11 +45,11 @@ public partial class App : Application
                 builder.SetBasePath(appLocation!)
                     .AddJsonFile("appsettings.json", optional: false, reloadOnChange: true);
             })
-            .ConfigureServices((builder, services) =>
+            .ConfigureServices((hostContext, services) =>
             {
                 // Configure options
                 services.Configure<LocalizationOptions>(
-                    builder.Configuration.GetSection(nameof(LocalizationOptions)));
+                    hostContext.Configuration.GetSection(nameof(LocalizationOptions)));
                 
                 // Register services as singleton
                 services.AddSingleton<ISettingsService, SettingsService>();
@@ -201,9 +201,9 @@ public partial class App : Application
     {
 	    // The saved culture name must be one CultureInfo accepts; an unknown name throws here,
 	    // before any window exists.
-	    var cultureInfo = MappingTools.Properties.Settings.Default.Culture;
-	    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultureInfo);
-	    System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(cultureInfo);
+	    var cultureName = MappingTools.Properties.Settings.Default.Culture;
+	    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultureName);
+	    System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(cultureName);
 		
 	    // Without this override WPF bindings format numbers and dates as en-US. It can be applied
 	    // only once per type, and it must run before any element is created, which is why
@@ -235,20 +235,20 @@ public partial class App : Application
 		var mainWindow = ServiceProvider.GetService<MainWindow>();
 		if (mainWindow != null)
 		{
-			// Check if a zdr file was passed as argument
+			// Check if a database file (.zsdf or .zmdf) was passed as argument
 			if (e.Args.Length > 0)
 			{
 				try
 				{
-					var zdrFilePath = e.Args[0];
-					if (File.Exists(zdrFilePath))
+					var databaseFilePath = e.Args[0];
+					if (File.Exists(databaseFilePath))
 					{
 						var openDatabaseService = ServiceProvider.GetService<IOpenDatabaseService>();
 						if (openDatabaseService != null)
 						{
 							// Not awaited: the window opens while the file loads. The surrounding
 							// try only covers the synchronous part of the call.
-							_ = openDatabaseService.OpenAsync(zdrFilePath, copyFiles: true);
+							_ = openDatabaseService.OpenAsync(databaseFilePath, copyFiles: true);
 						}
 					}
 				}
