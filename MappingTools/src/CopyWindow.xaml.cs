@@ -55,8 +55,7 @@ public partial class CopyWindow : RadWindow
                 {
                     try
                     {
-                        string fileName = dialog.FileName;
-                        message.Reply(fileName);
+                        message.Reply(dialog.FileName);
                     }
                     catch (Exception exception)
                     {
@@ -83,8 +82,7 @@ public partial class CopyWindow : RadWindow
 
                 if (ofd.ShowDialog() == true)
                 {
-                    string fileName = ofd.FileName;
-                    message.Reply(fileName);
+                    message.Reply(ofd.FileName);
                 }
                 else
                 {

@@ -59,8 +59,7 @@ public partial class ExportExcelWindow : RadWindow
                 {
                     try
                     {
-                        string fileName = sfd.FileName;
-                        message.Reply(fileName);
+                        message.Reply(sfd.FileName);
                     }
                     catch (Exception e)
                     {

@@ -49,8 +49,7 @@ public partial class ExportGoogleEarthWindow : RadWindow
                 {
                     try
                     {
-                        string fileName = sfd.FileName;
-                        message.Reply(fileName);
+                        message.Reply(sfd.FileName);
                     }
                     catch (Exception e)
                     {

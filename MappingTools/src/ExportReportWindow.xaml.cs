@@ -52,8 +52,7 @@ public partial class ExportReportWindow : RadWindow
                 {
                     try
                     {
-                        string fileName = sfd.FileName;
-                        message.Reply(fileName);
+                        message.Reply(sfd.FileName);
                     }
                     catch (Exception e)
                     {

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Messaging;
@@ -100,8 +99,7 @@ namespace MappingTools.Controls
             {
                 try
                 {
-                    var fileName = saveFileDialog.FileName;
-                    radMap.ExportToImage(fileName);
+                    radMap.ExportToImage(saveFileDialog.FileName);
                 }
                 catch (Exception ex)
                 {
@@ -181,7 +179,7 @@ namespace MappingTools.Controls
                     // is attached before those values are read.
                     rect.MapControl = radMap;
                     var viewResult =
-                        mapVisualizationLayerZdr.GetBestView(((IEnumerable)mapVisualizationLayerZdr.ItemsSource).Cast<object>());
+                        mapVisualizationLayerZdr.GetBestView(mapVisualizationLayerZdr.ItemsSource.Cast<object>());
                     viewResult.MapControl = radMap;
                     radMap.Center = rect.Center;
                     radMap.ZoomLevel = rect.ZoomLevel;
@@ -210,9 +208,7 @@ namespace MappingTools.Controls
             double MinLat = items.Min(loc => loc.StartLat!.Value);
             double MinLong = items.Min(loc => loc.StartLong!.Value);
             double MaxLong = items.Max(loc => loc.StartLong!.Value);
-            Location location1 = new Location(MaxLat, MinLong);
-            Location location2 = new Location(MinLat, MaxLong);
-            return new LocationRect(location1, location2);
+            return new LocationRect(new Location(MaxLat, MinLong), new Location(MinLat, MaxLong));
         }
     }
 }
