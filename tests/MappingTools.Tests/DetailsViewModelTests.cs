@@ -41,11 +41,11 @@ public class DetailsViewModelTests : IDisposable
         WeakReferenceMessenger.Default.Send(new JobSelectedMessage(new SelectedJob { DeviceType = "ZDR", TempPath = _sandbox.File(""), Filename = "run.zmdf" }));
         await Task.Delay(200);
 
-        Settings.Default.TemperatureUnit = 2;
-        Settings.Default.SpeedUnit = 3;
+        Settings.Default.TemperatureUnit = (int)TemperatureUnit.Fahrenheit;
+        Settings.Default.SpeedUnit = (int)SpeedUnit.MilesPerHour;
         var fahrenheitMph = await SelectAsync(details, 10);
-        Settings.Default.TemperatureUnit = 1;
-        Settings.Default.SpeedUnit = 1;
+        Settings.Default.TemperatureUnit = (int)TemperatureUnit.Celsius;
+        Settings.Default.SpeedUnit = (int)SpeedUnit.KilometerPerHour;
         var celsiusKmh = await SelectAsync(details, 0);
         WeakReferenceMessenger.Default.UnregisterAll(details);
 

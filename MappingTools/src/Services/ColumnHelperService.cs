@@ -45,7 +45,7 @@ public class ColumnHelperService : IColumnHelperService
         // the new job with the previous job's list.
         _selectedJob = message.Value;
 
-        // ZRD jobs, and a cleared selection, keep no geometry infos, so every lookup falls back to
+        // ZDR jobs, and a cleared selection, keep no geometry infos, so every lookup falls back to
         // the numbered generic heading.
         if (_selectedJob != null && _selectedJob.DeviceType != "ZDR")
         {
@@ -259,7 +259,7 @@ public class ColumnHelperService : IColumnHelperService
     {
         // Only the setting value 1 means Celsius; any other value, including unset ones, yields
         // Fahrenheit.
-        if (Settings.Default.TemperatureUnit == 1)
+        if (Settings.Default.TemperatureUnit == (int)TemperatureUnit.Celsius)
         {
             return Text.Common_AirTemperature + " °C";
         }
@@ -275,9 +275,9 @@ public class ColumnHelperService : IColumnHelperService
         // Value 1 is km/h and 2 is m/s; any other value falls through to mph.
         switch (Settings.Default.SpeedUnit)
         {
-            case 1:
+            case (int)SpeedUnit.KilometerPerHour:
                 return Text.Common_Speed + " (km/h)";
-            case 2:
+            case (int)SpeedUnit.MeterPerSecond:
                 return Text.Common_Speed + " (m/s)";
             default:
                 return Text.Common_Speed + " (mph)";
@@ -292,7 +292,7 @@ public class ColumnHelperService : IColumnHelperService
     public double? GetAirTemperature(double? celsius)
     {
         // The same branches as GetAirTemperatureColumnName: only the setting value 1 keeps °C.
-        if (celsius == null || Settings.Default.TemperatureUnit == 1)
+        if (celsius == null || Settings.Default.TemperatureUnit == (int)TemperatureUnit.Celsius)
         {
             return celsius;
         }
@@ -313,9 +313,9 @@ public class ColumnHelperService : IColumnHelperService
         // The same branches as GetSpeedColumnName; a mile per hour is 0.44704 m/s.
         switch (Settings.Default.SpeedUnit)
         {
-            case 1:
+            case (int)SpeedUnit.KilometerPerHour:
                 return Math.Round(metresPerSecond.Value * 3.6, 2);
-            case 2:
+            case (int)SpeedUnit.MeterPerSecond:
                 return metresPerSecond;
             default:
                 return Math.Round(metresPerSecond.Value / 0.44704, 2);
@@ -332,9 +332,9 @@ public class ColumnHelperService : IColumnHelperService
         // Value 1 is km and 2 is m; any other value falls through to miles.
         switch (Settings.Default.DistanceUnit)
         {
-            case 1:
+            case (int)DistanceUnit.Kilometer:
                 return name + " (km)";
-            case 2:
+            case (int)DistanceUnit.Meter:
                 return name + " (m)";
             default:
                 return name + " (mi)";
