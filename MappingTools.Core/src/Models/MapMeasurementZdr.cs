@@ -16,7 +16,7 @@ namespace MappingTools.Core.Models {
 
         #region Properties ----------------
 
-        public int Postition { get; set; }
+        public int Position { get; set; }
 
         public double? GeometryValue { get; set; }
 
@@ -82,7 +82,7 @@ namespace MappingTools.Core.Models {
         /// null until it is set.
         /// </summary>
         public MapMeasurementZdr() {
-            Postition = 0;
+            Position = 0;
             GeometryValue = null;
             // The color string is in hex form, white by default; InfoColor is left null.
             Color = "#FFFFFF";

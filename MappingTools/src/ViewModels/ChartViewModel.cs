@@ -375,9 +375,9 @@ namespace MappingTools.ViewModels
         {
             if (message.Value.HasValue)
             {
-                // Truncates like the table selection path, so a fractional position selects the
-                // point with the whole-number part.
-                UpdateSelectedDataPoint((int)message.Value.Value);
+                // The sender has already truncated the position to a whole number, as the table
+                // selection path does.
+                UpdateSelectedDataPoint(message.Value.Value);
             }
             else
             {

@@ -109,9 +109,9 @@ public partial class DataBaseViewModel : BaseViewModel
 
             // The added item may be a database rather than a job. For a job this cast yields null
             // and no database message is sent.
-            var od2 = args.AddedItems[0] as OpenDatabase;
+            var addedDatabase = args.AddedItems[0] as OpenDatabase;
 
-            if (od2 != null) WeakReferenceMessenger.Default.Send(new DatabaseSelectedForMenuMessage(od2));
+            if (addedDatabase != null) WeakReferenceMessenger.Default.Send(new DatabaseSelectedForMenuMessage(addedDatabase));
         }
 
         // First selection, with nothing selected before it. Unlike the branch above, this does not
@@ -146,9 +146,9 @@ public partial class DataBaseViewModel : BaseViewModel
                 }
             }
 
-            var od2 = args.AddedItems[0] as OpenDatabase;
+            var addedDatabase = args.AddedItems[0] as OpenDatabase;
 
-            if (od2 != null) WeakReferenceMessenger.Default.Send(new DatabaseSelectedForMenuMessage(od2));
+            if (addedDatabase != null) WeakReferenceMessenger.Default.Send(new DatabaseSelectedForMenuMessage(addedDatabase));
         }
 
         // Deselection clears both the job and the database menu selection.
@@ -230,21 +230,21 @@ public partial class DataBaseViewModel : BaseViewModel
             if (value is OpenJob openJob)
             {
                 // A job that no longer has a parent database in the list sends nothing.
-                var database1 = OpenDatabases
+                var parentDatabase = OpenDatabases
                     .FirstOrDefault(x => x.TempId == openJob.TempId);
 
-                if (database1 != null)
+                if (parentDatabase != null)
                 {
                     var selectedJob = new SelectedJob
                     {
                         JobId = openJob.JobId,
-                        InfoId = database1.InfoId,
+                        InfoId = parentDatabase.InfoId,
                         Name = openJob.Name,
-                        Path = database1.Path,
-                        Filename = database1.Filename,
-                        DeviceType = database1.DeviceType,
-                        TempPath = database1.TempPath,
-                        TempId = database1.TempId
+                        Path = parentDatabase.Path,
+                        Filename = parentDatabase.Filename,
+                        DeviceType = parentDatabase.DeviceType,
+                        TempPath = parentDatabase.TempPath,
+                        TempId = parentDatabase.TempId
                     };
 
                     WeakReferenceMessenger.Default.Send(new JobSelectedForMenuMessage(selectedJob, true));
@@ -276,12 +276,12 @@ public partial class DataBaseViewModel : BaseViewModel
             {
                 // A job opens its parent database's path, found through the TempId it shares with
                 // the database.
-                var database1 = OpenDatabases
+                var parentDatabase = OpenDatabases
                     .FirstOrDefault(c => c.TempId == openJob.TempId);
 
-                if (database1 != null)
+                if (parentDatabase != null)
                 {
-                    var path = database1.Path;
+                    var path = parentDatabase.Path;
 
                     var startInfo = new ProcessStartInfo
                     {
@@ -496,7 +496,7 @@ public partial class DataBaseViewModel : BaseViewModel
                 // drive-path request, the file is allowed.
                 if (!Settings.Default.USB_AllowDirectAccess)
                 {
-                    var drivePaths = false;
+                    var isOnUsbDrive = false;
 
                     var request = WeakReferenceMessenger.Default.Send(new UsbDrivePathListMessage());
 
@@ -506,10 +506,10 @@ public partial class DataBaseViewModel : BaseViewModel
                         // Case-insensitive prefix match: with a drive path "E:\", the file
                         // "e:\data\a.zsdf" is refused.
                         if (drivePathsList.Any() && drivePathsList.Any(item => selectedFile.ToLowerInvariant().StartsWith(item.ToLowerInvariant())))
-                            drivePaths = true;
+                            isOnUsbDrive = true;
                     }
 
-                    if (drivePaths)
+                    if (isOnUsbDrive)
                     {
                         WeakReferenceMessenger.Default.Send(new AlertMessage(MappingTools.Properties.Text.Err_Title,
                             MappingTools.Properties.Text.Usb_DirectAccessNotAllowed));
@@ -540,7 +540,7 @@ public partial class DataBaseViewModel : BaseViewModel
 
                 if (!Settings.Default.USB_AllowDirectAccess)
                 {
-                    var drivePaths = false;
+                    var isOnUsbDrive = false;
 
                     var request = WeakReferenceMessenger.Default.Send(new UsbDrivePathListMessage());
 
@@ -548,10 +548,10 @@ public partial class DataBaseViewModel : BaseViewModel
                     {
                         var drivePathsList = request.Response;
                         if (drivePathsList.Any() && drivePathsList.Any(item => selectedFile.ToLowerInvariant().StartsWith(item.ToLowerInvariant())))
-                            drivePaths = true;
+                            isOnUsbDrive = true;
                     }
 
-                    if (drivePaths)
+                    if (isOnUsbDrive)
                     {
                         WeakReferenceMessenger.Default.Send(new AlertMessage(MappingTools.Properties.Text.Err_Title,
                             MappingTools.Properties.Text.Usb_DirectAccessNotAllowed));
@@ -603,7 +603,7 @@ public partial class DataBaseViewModel : BaseViewModel
 
                 if (!Settings.Default.USB_AllowDirectAccess)
                 {
-                    var drivePaths = false;
+                    var isOnUsbDrive = false;
 
                     var request = WeakReferenceMessenger.Default.Send(new UsbDrivePathListMessage());
 
@@ -611,10 +611,10 @@ public partial class DataBaseViewModel : BaseViewModel
                     {
                         var drivePathsList = request.Response;
                         if (drivePathsList.Any() && drivePathsList.Any(item => selectedFile.ToLowerInvariant().StartsWith(item.ToLowerInvariant())))
-                            drivePaths = true;
+                            isOnUsbDrive = true;
                     }
 
-                    if (drivePaths)
+                    if (isOnUsbDrive)
                     {
                         WeakReferenceMessenger.Default.Send(new AlertMessage(MappingTools.Properties.Text.Err_Title,
                             MappingTools.Properties.Text.Usb_DirectAccessNotAllowed));

@@ -30,7 +30,7 @@ public partial class DataViewModel : BaseViewModel
         {
             // Get the new values from the object
             var newValues = updatedRow.ToEditDictionary();
-            var oldValues = args.OldValues as IDictionary<string, object>;
+            var oldValues = args.OldValues;
 
             if (SelectedMeasurementZrs?.MeasurementSetID != null)
             {
@@ -77,7 +77,7 @@ public partial class DataViewModel : BaseViewModel
         {
             // Get the new values from the object
             var newValues = updatedRow.ToEditDictionary();
-            var oldValues = args.OldValues as IDictionary<string, object>;
+            var oldValues = args.OldValues;
 
             if (SelectedMeasurementZrm?.MeasurementSetID != null)
             {

@@ -344,7 +344,7 @@ public partial class DataViewModel : BaseViewModel
 
         var mapList = new List<MapMeasurement>();
         // Only style value 1 is treated as light. Every other value selects dark-mode colours.
-        var isDarkMode = Settings.Default.SelectedStyle != 1;
+        var isDarkMode = Settings.Default.SelectedStyle != (int)SelectedStyle.Light;
 
         // The profile is stored per geometry index, for example under "Profile_Zrm_1". If no
         // profile is stored, the lookup gets Guid.Empty.

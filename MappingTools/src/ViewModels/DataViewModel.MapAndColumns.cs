@@ -32,9 +32,9 @@ namespace MappingTools.ViewModels {
             // The list is rebuilt from scratch on every call, so the map always receives the full
             // set rather than changes.
             List<MapMeasurement> mapList = new List<MapMeasurement>();
-            // Any SelectedStyle value other than 1 counts as dark mode, so unknown or default
+            // Any SelectedStyle value other than Light counts as dark mode, so unknown or default
             // style values get dark-theme colors.
-            bool isDarkMode = Properties.Settings.Default.SelectedStyle != 1;
+            bool isDarkMode = Properties.Settings.Default.SelectedStyle != (int)SelectedStyle.Light;
 
             // Jobbezogenes Einstellungenprofil laden
             var profileId = _settingsService.Get<Guid>($"Profile_Zrs_{SelectedMapGeometryZrs}", Guid.Empty);
@@ -47,8 +47,8 @@ namespace MappingTools.ViewModels {
                 // The profile is looked up again for every measurement with the same id. If no
                 // profile exists for that id, every point is skipped and an empty list is still
                 // sent to the map.
-                var profileViewModel = await _profileService.GetAsync(profileId);
-                if (profileViewModel == null) continue;
+                var profile = await _profileService.GetAsync(profileId);
+                if (profile == null) continue;
 
                 var mapMeasurement = new MapMeasurement {
                     MeasurementID = measurement.MeasurementID,
@@ -62,14 +62,14 @@ namespace MappingTools.ViewModels {
                         _ => measurement.GeometryValue3
                     },
                     BackgroundColor = SelectedMapGeometryZrs switch {
-                        0 => profileViewModel.GetBackgroundColor(measurement.GeometryValue1, isDarkMode),
-                        1 => profileViewModel.GetBackgroundColor(measurement.GeometryValue2, isDarkMode),
-                        _ => profileViewModel.GetBackgroundColor(measurement.GeometryValue3, isDarkMode)
+                        0 => profile.GetBackgroundColor(measurement.GeometryValue1, isDarkMode),
+                        1 => profile.GetBackgroundColor(measurement.GeometryValue2, isDarkMode),
+                        _ => profile.GetBackgroundColor(measurement.GeometryValue3, isDarkMode)
                     },
                     ForegroundColor = SelectedMapGeometryZrs switch {
-                        0 => profileViewModel.GetForegroundColor(measurement.GeometryValue1, isDarkMode),
-                        1 => profileViewModel.GetForegroundColor(measurement.GeometryValue2, isDarkMode),
-                        _ => profileViewModel.GetForegroundColor(measurement.GeometryValue3, isDarkMode)
+                        0 => profile.GetForegroundColor(measurement.GeometryValue1, isDarkMode),
+                        1 => profile.GetForegroundColor(measurement.GeometryValue2, isDarkMode),
+                        _ => profile.GetForegroundColor(measurement.GeometryValue3, isDarkMode)
                     }
                 };
 
@@ -104,7 +104,7 @@ namespace MappingTools.ViewModels {
             // ZDR measurements become line segments from start to end coordinates, not single
             // points like ZRS.
             var mapList = new List<MapMeasurementZdr>();
-            bool isDarkMode = Properties.Settings.Default.SelectedStyle != 1;
+            bool isDarkMode = Properties.Settings.Default.SelectedStyle != (int)SelectedStyle.Light;
 
             // ZDR: fester Profil-Key
             var profileId = _settingsService.Get<Guid>("Profile_Zdr", Guid.Empty);
@@ -118,20 +118,20 @@ namespace MappingTools.ViewModels {
             // even if they appear in the grid. Unlike ZRS, no ordering is applied, so ZIndex
             // follows the collection order.
             foreach (var measurement in MeasurementsZdr.Where(c => c.StartGps != null && c.EndGps != null && c.RL != null)) {
-                var profileViewModel = await _profileService.GetAsync(profileId);
-                if (profileViewModel == null) continue;
+                var profile = await _profileService.GetAsync(profileId);
+                if (profile == null) continue;
 
                 // The segment color comes from the profile service, but the text color comes from
                 // the loaded profile. The two can therefore follow different threshold rules.
                 var mapMeasurement = new MapMeasurementZdr {
                     // ID – für ZDR ist Position eine sinnvolle eindeutige Zahl
-                    Postition = (int)measurement.Position,
+                    Position = (int)measurement.Position,
                     GeometryValue = measurement.RL,
 
                     // Farbe des gezeichneten Streckensegments
                     Color = _profileService.GetColorForValueZdr(measurement.RL.Value),
                     // Farbe der Textinfos
-                    InfoColor = profileViewModel.GetForegroundColor(measurement.RL.Value, isDarkMode),
+                    InfoColor = profile.GetForegroundColor(measurement.RL.Value, isDarkMode),
 
                     ZIndex = zIndex,
 
@@ -148,7 +148,7 @@ namespace MappingTools.ViewModels {
                     // Both sides are cast to int, so fractional positions are truncated. For
                     // example, 12.2 and 12.9 both match 12, and every segment in that meter is
                     // marked as selected.
-                    if ((int)SelectedMeasurementZdr.Position == mapMeasurement.Postition) {
+                    if ((int)SelectedMeasurementZdr.Position == mapMeasurement.Position) {
                         mapMeasurement.IsSelected = true;
                         mapMeasurement.ZIndex = 1000000;
                     }

@@ -339,7 +339,7 @@ namespace MappingTools.ViewModels
             if (args.EditAction == GridViewEditAction.Cancel) return;
             // The old cell value is read from the grid's OldValues dictionary under the "Value"
             // key, which is the MeasurementInfo property being edited.
-            object? column = ((IDictionary<string, object>)args.OldValues)["Value"];
+            object? column = args.OldValues["Value"];
             MeasurementInfo? newData = args.NewData as MeasurementInfo;
             // The database write happens only when the text actually changed. Comparing the old
             // value with null when NewData is not a MeasurementInfo skips the write only if the
@@ -360,7 +360,7 @@ namespace MappingTools.ViewModels
         public async Task InfoEditZrs(GridViewRowEditEndedEventArgs args)
         {
             if (args.EditAction == GridViewEditAction.Cancel) return;
-            object? column = ((IDictionary<string, object>)args.OldValues)["Value"];
+            object? column = args.OldValues["Value"];
             MeasurementInfo? newData = args.NewData as MeasurementInfo;
             if (column as string != newData?.Value)
             {
@@ -388,8 +388,8 @@ namespace MappingTools.ViewModels
                     string tempPath = SelectedJob.TempPath;
                     // Same folder rule as the loaders: the job name without ".zsdf", uppercased,
                     // plus "_PICS".
-                    string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-                    string picturesPath = Path.Combine(tempPath, cName);
+                    string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                    string picturesPath = Path.Combine(tempPath, picturesFolderName);
                     if (await _measurementService.DeleteMeasurementAsync(measurementDetailZrm.MeasurementID, picturesPath))
                     {
                         MeasurementsDetailZrm.Remove(measurementDetailZrm);
@@ -440,8 +440,8 @@ namespace MappingTools.ViewModels
                         // becomes "<guid>.jpg".
                         string newFileName = Guid.NewGuid().ToString() + Path.GetExtension(fileName);
                         string tempPath = SelectedJob.TempPath;
-                        string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-                        string picturesPath = Path.Combine(tempPath, cName);
+                        string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                        string picturesPath = Path.Combine(tempPath, picturesFolderName);
                         if (!Directory.Exists(picturesPath))
                         {
                             Directory.CreateDirectory(picturesPath);
@@ -499,8 +499,8 @@ namespace MappingTools.ViewModels
                     if (confirm.HasReceivedResponse && confirm.Response)
                     {
                         string tempPath = SelectedJob.TempPath;
-                        string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-                        string picturesPath = Path.Combine(tempPath, cName);
+                        string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                        string picturesPath = Path.Combine(tempPath, picturesFolderName);
                         string oldPicture = SelectedMeasurementDetailZrm.Picture;
                         // Clearing the picture writes an empty name to the database. The file is
                         // deleted only after that write succeeds.
@@ -546,8 +546,8 @@ namespace MappingTools.ViewModels
                     SelectedMeasurementDetailZrs = null;
                     //delete measurement
                     string tempPath = SelectedJob.TempPath;
-                    string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-                    string picturesPath = Path.Combine(tempPath, cName);
+                    string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                    string picturesPath = Path.Combine(tempPath, picturesFolderName);
                     if (await _measurementService.DeleteMeasurementAsync(measurementDetailZrs.MeasurementID, picturesPath))
                     {
                         MeasurementsDetailZrs.Remove(measurementDetailZrs);
@@ -596,8 +596,8 @@ namespace MappingTools.ViewModels
                         // so it cannot collide with existing pictures.
                         string newFileName = Guid.NewGuid().ToString() + Path.GetExtension(fileName);
                         string tempPath = SelectedJob.TempPath;
-                        string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-                        string picturesPath = Path.Combine(tempPath, cName);
+                        string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                        string picturesPath = Path.Combine(tempPath, picturesFolderName);
                         if (!Directory.Exists(picturesPath))
                         {
                             Directory.CreateDirectory(picturesPath);
@@ -651,8 +651,8 @@ namespace MappingTools.ViewModels
                     if (confirm.HasReceivedResponse && confirm.Response)
                     {
                         string tempPath = SelectedJob.TempPath;
-                        string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-                        string picturesPath = Path.Combine(tempPath, cName);
+                        string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                        string picturesPath = Path.Combine(tempPath, picturesFolderName);
                         string oldPicture = SelectedMeasurementDetailZrs.Picture;
                         // Clearing the picture writes an empty name to the database. The file is
                         // deleted only after that write succeeds.
@@ -1000,18 +1000,12 @@ namespace MappingTools.ViewModels
                 //settings
                 LoadColumnSettingsZrs();
                 Guid profile0Id = _settingsService.Get<Guid>("Profile_Zrs_0", Guid.Empty);
-                // The local names are crossed on these two lines, but the pairing below cancels it
-                // out: Profile1 gets the id stored under "Profile_Zrs_1" and Profile2 gets the id
-                // under "Profile_Zrs_2", the same as on the ZRM path.
-                Guid profile2Id = _settingsService.Get<Guid>("Profile_Zrs_1", Guid.Empty);
-                Guid profile1Id = _settingsService.Get<Guid>("Profile_Zrs_2", Guid.Empty);
+                Guid profile1Id = _settingsService.Get<Guid>("Profile_Zrs_1", Guid.Empty);
+                Guid profile2Id = _settingsService.Get<Guid>("Profile_Zrs_2", Guid.Empty);
                 //profiles
                 Profile0 = await _profileService.GetAsync(profile0Id);
-                // This passes profile2Id, which holds the "Profile_Zrs_1" id, so Profile1 matches
-                // geometry 1. If the names above are swapped, swap these arguments too, or the
-                // profiles will be exchanged.
-                Profile1 = await _profileService.GetAsync(profile2Id);
-                Profile2 = await _profileService.GetAsync(profile1Id);
+                Profile1 = await _profileService.GetAsync(profile1Id);
+                Profile2 = await _profileService.GetAsync(profile2Id);
                 //types
                 List<ProfileType> profileTypes = new List<ProfileType>();
                 if (ColumnsZrs.Zrs_GeometryValue1)
@@ -1477,8 +1471,8 @@ namespace MappingTools.ViewModels
                 }
             }
             string tempPath = SelectedJob.TempPath;
-            string cName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
-            string picturesPath = Path.Combine(tempPath, cName);
+            string picturesFolderName = SelectedJob.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+            string picturesPath = Path.Combine(tempPath, picturesFolderName);
             int i = 1;
             foreach (var fileName in pictureFileNames)
             {
@@ -1568,9 +1562,9 @@ namespace MappingTools.ViewModels
             // LoadMeasurementDetailZdr to have run first.
             if (SelectedMeasurementDetailZdr != null)
             {
-                foreach (var image in SelectedMeasurementDetailZdr.Speeches)
+                foreach (var speechFileName in SelectedMeasurementDetailZdr.Speeches)
                 {
-                    speechFileNames.Add(image);
+                    speechFileNames.Add(speechFileName);
                 }
             }
             string tempPath = SelectedJob.TempPath;

@@ -185,8 +185,7 @@ namespace MappingTools.ViewModels
                 {
                     if (!await CanWriteToPathAsync(exportFileResponse.Response))
                     {
-                        var log2 = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, log2));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                         IsGenerating = false;
                         return;
                     }
@@ -237,26 +236,22 @@ namespace MappingTools.ViewModels
                     catch (UnauthorizedAccessException ex) // Catch file-specific exceptions
                     {
                         _logger.LogError(ex, "Zugriffsfehler beim Exportieren nach {FileName}", exportFileResponse.Response);
-                        var msg = Text.Err_Export_Failed_Access;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed_Access));
                     }
                     catch (DirectoryNotFoundException ex)
                     {
                         _logger.LogError(ex, "Verzeichnis nicht gefunden beim Exportieren nach {FileName}", exportFileResponse.Response);
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                     }
                     catch (IOException ex)
                     {
                         _logger.LogError(ex, "IO-Fehler beim Exportieren nach {FileName}", exportFileResponse.Response);
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                     }
                     catch (Exception ex)
                     {
                         _logger.LogError(ex, "Unerwarteter Fehler beim Exportieren nach {FileName}", exportFileResponse.Response);
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                     }
                     finally
                     {

@@ -109,14 +109,13 @@ public partial class ExportGoogleEarthViewModel(
 
             try
             {
-                bool resutl = false;
+                bool result = false;
 
                 // "ZDR" databases export from their temp path and take no geometry layers; "ZRM"
                 // has its own path, and every other device type goes through the ZRS export.
                 if (SelectedDatabase.DeviceType == "ZDR")
                 {
-                    string tmpPath = SelectedDatabase.TempPath;
-                    resutl = await _googleEarthService.CreateKmzFileForZdrAsync(TargetFileName, tmpPath, AddLogo, LogoFileName, AddPictures, SelectedPictureMode.Unit);
+                    result = await _googleEarthService.CreateKmzFileForZdrAsync(TargetFileName, SelectedDatabase.TempPath, AddLogo, LogoFileName, AddPictures, SelectedPictureMode.Unit);
                 }
                 else
                 {
@@ -125,17 +124,17 @@ public partial class ExportGoogleEarthViewModel(
                     string picsFilename = SelectedDatabase.Filename!.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
                     if (SelectedDatabase.DeviceType == "ZRM")
                     {
-                        resutl = await _googleEarthService.CreateKmzFileForZrmAsync(TargetFileName, SelectedJob.JobId, SelectedJob.TempId, picsFilename, AddGeo1, AddGeo2, AddGeo3, AddLogo, LogoFileName, AddPictures, SelectedPictureMode.Unit);
+                        result = await _googleEarthService.CreateKmzFileForZrmAsync(TargetFileName, SelectedJob.JobId, SelectedJob.TempId, picsFilename, AddGeo1, AddGeo2, AddGeo3, AddLogo, LogoFileName, AddPictures, SelectedPictureMode.Unit);
                     }
                     else
                     {
-                        resutl = await _googleEarthService.CreateKmzFileForZrsAsync(TargetFileName, SelectedJob.JobId, SelectedJob.TempId, picsFilename, AddGeo1, AddGeo2, AddGeo3, AddLogo, LogoFileName, AddPictures, SelectedPictureMode.Unit);
+                        result = await _googleEarthService.CreateKmzFileForZrsAsync(TargetFileName, SelectedJob.JobId, SelectedJob.TempId, picsFilename, AddGeo1, AddGeo2, AddGeo3, AddLogo, LogoFileName, AddPictures, SelectedPictureMode.Unit);
                     }
                 }
 
                 // The dialog closes only on a true result; a false result or a caught exception
                 // leaves it open so the export can be run again.
-                if (resutl)
+                if (result)
                 {
                     WeakReferenceMessenger.Default.Send<CloseExportGoogleEarthMessage>();
                 }
@@ -164,7 +163,7 @@ public partial class ExportGoogleEarthViewModel(
         // Nothing is set up unless SetJobAndDatabase ran first.
         if (SelectedDatabase != null && SelectedJob != null)
         {
-            Info = string.Format(Text.Export_GoogleEarth_Info, SelectedJob.Name, SelectedDatabase.Filename); ;
+            Info = string.Format(Text.Export_GoogleEarth_Info, SelectedJob.Name, SelectedDatabase.Filename);
 
             IsZdr = SelectedDatabase.DeviceType == "ZDR";
 

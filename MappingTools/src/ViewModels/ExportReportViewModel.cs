@@ -75,8 +75,7 @@ namespace MappingTools.ViewModels
                     // Checks write access before any map image or settings are written.
                     if (!await CanWriteToPathAsync(exportReportResponse.Response))
                     {
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                         IsGenerating = false;
                         return;
                     }
@@ -133,26 +132,22 @@ namespace MappingTools.ViewModels
                         // DirectoryNotFoundException derives from IOException, so its catch must
                         // stay above the IOException one.
                         _logger.LogError(uaEx, "Zugriffsfehler beim Exportieren nach {FileName}", exportReportResponse.Response);
-                        var msg = Text.Err_Export_Failed_Access;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed_Access));
                     }
                     catch (DirectoryNotFoundException dirEx)
                     {
                         _logger.LogError(dirEx, "Verzeichnis nicht gefunden beim Exportieren nach {FileName}", exportReportResponse.Response);
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                     }
                     catch (IOException ioEx)
                     {
                         _logger.LogError(ioEx, "IO-Fehler beim Exportieren nach {FileName}", exportReportResponse.Response);
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                     }
                     catch (Exception ex)
                     {
                         _logger.LogError(ex, "Unerwarteter Fehler beim Exportieren nach {FileName}", exportReportResponse.Response);
-                        var msg = Text.Err_Export_Failed;
-                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, msg));
+                        WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, Text.Err_Export_Failed));
                     }
                     finally
                     {

@@ -98,10 +98,10 @@ namespace MappingTools.ViewModels
             _chartViewModel = chartViewModel;
             _openDatabaseService = openDatabaseService;
 
-            var v = Assembly.GetExecutingAssembly().GetName().Version;
-            if (v != null)
+            var version = Assembly.GetExecutingAssembly().GetName().Version;
+            if (version != null)
             {
-                Title = $"MappingTools - {v.Major}.{v.Minor}.{v.Build}.{v.Revision}";
+                Title = $"MappingTools - {version.Major}.{version.Minor}.{version.Build}.{version.Revision}";
             }
             else
             {
@@ -204,9 +204,9 @@ namespace MappingTools.ViewModels
                 // reopened here. ZDR databases are not reopened through the provider.
                 if (SelectedDatabase != null && SelectedDatabase.DeviceType != "ZDR")
                 {
-                    // Datenbank X03-95 wieder öffnen
-                    string dbFullNameX03 = Path.Combine(SelectedDatabase.TempPath, SelectedDatabase.Filename);
-                    _databaseProvider.OpenDatabase(dbFullNameX03);
+                    // Datenbank wieder öffnen
+                    string tempDatabasePath = Path.Combine(SelectedDatabase.TempPath, SelectedDatabase.Filename);
+                    _databaseProvider.OpenDatabase(tempDatabasePath);
                 }
             }
         }
@@ -220,10 +220,10 @@ namespace MappingTools.ViewModels
             {
                 await SaveOpenDatabaseAsync(SelectedDatabase);
 
-                string dbFullNameX03 = Path.Combine(SelectedDatabase.TempPath, SelectedDatabase.Filename);
+                string tempDatabasePath = Path.Combine(SelectedDatabase.TempPath, SelectedDatabase.Filename);
                 if (SelectedDatabase.DeviceType != "ZDR")
                 {
-                    _databaseProvider.OpenDatabase(dbFullNameX03);
+                    _databaseProvider.OpenDatabase(tempDatabasePath);
                 }
             }
         }
@@ -645,33 +645,33 @@ namespace MappingTools.ViewModels
                     // Folder name from the file name, for example "Site.zsdf" gives "SITE_PICS".
                     // Lowering before Replace makes the suffix match case-insensitive, and the
                     // result is always upper case.
-                    string fileExt = openDatabase.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                    string srcFolderName = openDatabase.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
                     if (openDatabase.DeviceType == "ZDR")
                     {
                         // ZDR names drop the level suffix instead and get no "_PICS", for example
                         // "Run_L2.zmdf" gives "RUN". Each step lowers, strips one suffix and
                         // uppers again, so all three levels map to the same folder name.
-                        fileExt = openDatabase.FullFilename.ToLowerInvariant().Replace("_l1.zmdf", "").ToUpperInvariant();
-                        fileExt = fileExt.ToLowerInvariant().Replace("_l2.zmdf", "").ToUpperInvariant();
-                        fileExt = fileExt.ToLowerInvariant().Replace("_l3.zmdf", "").ToUpperInvariant();
+                        srcFolderName = openDatabase.FullFilename.ToLowerInvariant().Replace("_l1.zmdf", "").ToUpperInvariant();
+                        srcFolderName = srcFolderName.ToLowerInvariant().Replace("_l2.zmdf", "").ToUpperInvariant();
+                        srcFolderName = srcFolderName.ToLowerInvariant().Replace("_l3.zmdf", "").ToUpperInvariant();
                     }
 
-                    string srcFullPath = Path.Combine(srcPath, fileExt);
+                    string srcFullPath = Path.Combine(srcPath, srcFolderName);
                     if (!Directory.Exists(srcFullPath))
                     {
                         Directory.CreateDirectory(srcFullPath);
                     }
 
                     string destPath = openDatabase.TempPath;
-                    string fileExtDest = openDatabase.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
+                    string destFolderName = openDatabase.Filename.ToLowerInvariant().Replace(".zsdf", "").ToUpperInvariant() + "_PICS";
                     if (openDatabase.DeviceType == "ZDR")
                     {
-                        fileExtDest = openDatabase.Filename.ToLowerInvariant().Replace("_l1.zmdf", "").ToUpperInvariant();
-                        fileExtDest = fileExtDest.ToLowerInvariant().Replace("_l2.zmdf", "").ToUpperInvariant();
-                        fileExtDest = fileExtDest.ToLowerInvariant().Replace("_l3.zmdf", "").ToUpperInvariant();
+                        destFolderName = openDatabase.Filename.ToLowerInvariant().Replace("_l1.zmdf", "").ToUpperInvariant();
+                        destFolderName = destFolderName.ToLowerInvariant().Replace("_l2.zmdf", "").ToUpperInvariant();
+                        destFolderName = destFolderName.ToLowerInvariant().Replace("_l3.zmdf", "").ToUpperInvariant();
                     }
 
-                    string destFullPath = Path.Combine(destPath, fileExtDest);
+                    string destFullPath = Path.Combine(destPath, destFolderName);
                     if (!Directory.Exists(destFullPath))
                     {
                         Directory.CreateDirectory(destFullPath);

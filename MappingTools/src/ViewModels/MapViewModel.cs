@@ -115,12 +115,12 @@ namespace MappingTools.ViewModels
             if (args.AddedItems != null && args.AddedItems.Count > 0)
             {
                 var addedItem = (args.AddedItems.Cast<MapMeasurementZdr>()).First();
-                WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(addedItem.Postition));
+                WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(addedItem.Position));
             }
             else if (args.RemovedItems != null && args.RemovedItems.Count > 0)
             {
                 var removedItem = (args.RemovedItems.Cast<MapMeasurementZdr>()).First();
-                WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(removedItem.Postition));
+                WeakReferenceMessenger.Default.Send(new MapMeasurementZdrSelectedByMapMessage(removedItem.Position));
             }
         }
 
@@ -227,12 +227,12 @@ namespace MappingTools.ViewModels
                         measurement.ZIndex = measurement.Order;
                     }
 
-                    var tmp = Measurements.OrderBy(p => p.ZIndex).ToList();
+                    var measurementsByZIndex = Measurements.OrderBy(p => p.ZIndex).ToList();
                     MapMeasurement? selectedItem = null;
 
                     if (message.Value != null)
                     {
-                        var measurement = tmp.FirstOrDefault(x => x.MeasurementID == message.Value.Value);
+                        var measurement = measurementsByZIndex.FirstOrDefault(x => x.MeasurementID == message.Value.Value);
                         if (measurement != null)
                         {
                             measurement.IsSelected = true;
@@ -247,7 +247,7 @@ namespace MappingTools.ViewModels
                     // The collection is replaced rather than reordered in place so the map rebinds
                     // and draws items in ZIndex order; a null or unknown ID leaves nothing
                     // selected and sends a null target.
-                    Measurements = new ObservableCollection<MapMeasurement>(tmp.OrderBy(y => y.ZIndex));
+                    Measurements = new ObservableCollection<MapMeasurement>(measurementsByZIndex.OrderBy(y => y.ZIndex));
                     WeakReferenceMessenger.Default.Send(new MapMeasurementsMoveToMessage(selectedItem));
                 });
             }
@@ -267,12 +267,12 @@ namespace MappingTools.ViewModels
                         counter++;
                     }
 
-                    var tmp = MeasurementsZdr.OrderBy(d => d.ZIndex).ToList();
+                    var measurementsByZIndex = MeasurementsZdr.OrderBy(d => d.ZIndex).ToList();
                     MapMeasurementZdr? selectedItem = null;
 
                     if (message.Value != null)
                     {
-                        var measurementZdr = tmp.FirstOrDefault(x => x.Postition == message.Value.Value);
+                        var measurementZdr = measurementsByZIndex.FirstOrDefault(x => x.Position == message.Value.Value);
                         if (measurementZdr != null)
                         {
                             measurementZdr.IsSelected = true;
@@ -281,7 +281,7 @@ namespace MappingTools.ViewModels
                         }
                     }
 
-                    MeasurementsZdr = new ObservableCollection<MapMeasurementZdr>(tmp.OrderBy(y => y.ZIndex));
+                    MeasurementsZdr = new ObservableCollection<MapMeasurementZdr>(measurementsByZIndex.OrderBy(y => y.ZIndex));
                     WeakReferenceMessenger.Default.Send(new MapMeasurementsZdrMoveToMessage(selectedItem));
                 });
             }
