@@ -41,8 +41,7 @@ namespace MappingTools.Services
         {
             try
             {
-                var info = await _databaseProvider.GetInfoAsync();
-                return info;
+                return await _databaseProvider.GetInfoAsync();
             }
             catch (Exception ex)
             {

@@ -161,8 +161,8 @@ namespace MappingTools.Services
             }
 
             var unit = exportMode?.Unit ?? ExcelExportUnit.JobAll;
-            var selectedJob = WeakReferenceMessenger.Default.Send(new ExportExcelGetSelectedJobMessage());
-            var currentJob = selectedJob.HasReceivedResponse ? selectedJob.Response : null;
+            var selectedJobRequest = WeakReferenceMessenger.Default.Send(new ExportExcelGetSelectedJobMessage());
+            var currentJob = selectedJobRequest.HasReceivedResponse ? selectedJobRequest.Response : null;
             var jobs = new List<Tuple<SelectedJob, List<object>>>();
             try
             {

@@ -42,8 +42,7 @@ namespace MappingTools.Services
         {
             try
             {
-                GeometryInfo geometryInfo = await _databaseProvider.GetGeometryInfoAsync(id);
-                return geometryInfo;
+                return await _databaseProvider.GetGeometryInfoAsync(id);
             }
             catch (Exception exception)
             {

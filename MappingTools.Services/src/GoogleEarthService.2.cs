@@ -722,9 +722,9 @@ namespace MappingTools.Services
         /// </summary>
         private void AddStylesForProfileAsync(Profile profile, Document kmlDocument, BalloonTemplateType templateType)
         {
-            // Any SelectedStyle value other than 1 turns on the slim colour variant. The default
-            // of 1 means the regular variant.
-            var isSlimStyle = _settingsService.Get("SelectedStyle", 1) != 1;
+            // Any SelectedStyle other than AppTheme.Light (the default) counts as dark mode, which
+            // GetAbgrColor uses for fully transparent rule colours.
+            var isDarkMode = _settingsService.Get("SelectedStyle", (int)AppTheme.Light) != (int)AppTheme.Light;
             var profileRules = profile.Rules.OrderBy(c => c.Order);
             // Define custom styles for each category
             foreach (var profileRule in profileRules)
@@ -741,12 +741,12 @@ namespace MappingTools.Services
                         Id = $"{styleId}_Default",
                         Icon = new IconStyle
                         {
-                            Color = Color32.Parse(profileRule.GetAbgrColor(isSlimStyle).TrimStart('#')),
+                            Color = Color32.Parse(profileRule.GetAbgrColor(isDarkMode).TrimStart('#')),
                             Icon = new IconStyle.IconLink(new Uri("https://maps.google.com/mapfiles/kml/pushpin/wht-pushpin.png"))
                         },
                         Line = new LineStyle
                         {
-                            Color = Color32.Parse(profileRule.GetAbgrColor(isSlimStyle).TrimStart('#')),
+                            Color = Color32.Parse(profileRule.GetAbgrColor(isDarkMode).TrimStart('#')),
                             Width = 3
                         },
                         Label = new LabelStyle
@@ -757,10 +757,10 @@ namespace MappingTools.Services
                         {
                             Text = templateType switch
                             {
-                                BalloonTemplateType.Zrm => GetBallonTemplateZrm(),
-                                BalloonTemplateType.Zrs => GetBallonTemplateZrs(),
-                                BalloonTemplateType.Zdr => GetBallonTemplateZdr(),
-                                _ => GetBallonTemplateZrm()
+                                BalloonTemplateType.Zrm => GetBalloonTemplateZrm(),
+                                BalloonTemplateType.Zrs => GetBalloonTemplateZrs(),
+                                BalloonTemplateType.Zdr => GetBalloonTemplateZdr(),
+                                _ => GetBalloonTemplateZrm()
                             }
                         }
                     };
@@ -772,12 +772,12 @@ namespace MappingTools.Services
                         Id = $"{styleId}_Hover",
                         Icon = new IconStyle
                         {
-                            Color = Color32.Parse(profileRule.GetAbgrColor(isSlimStyle).TrimStart('#')),
+                            Color = Color32.Parse(profileRule.GetAbgrColor(isDarkMode).TrimStart('#')),
                             Icon = new IconStyle.IconLink(new Uri("https://maps.google.com/mapfiles/kml/pushpin/wht-pushpin.png"))
                         },
                         Line = new LineStyle
                         {
-                            Color = Color32.Parse(profileRule.GetAbgrColor(isSlimStyle).TrimStart('#')),
+                            Color = Color32.Parse(profileRule.GetAbgrColor(isDarkMode).TrimStart('#')),
                             Width = 4
                         },
                         Label = new LabelStyle
@@ -788,10 +788,10 @@ namespace MappingTools.Services
                         {
                             Text = templateType switch
                             {
-                                BalloonTemplateType.Zrm => GetBallonTemplateZrm(),
-                                BalloonTemplateType.Zrs => GetBallonTemplateZrs(),
-                                BalloonTemplateType.Zdr => GetBallonTemplateZdr(),
-                                _ => GetBallonTemplateZrm()
+                                BalloonTemplateType.Zrm => GetBalloonTemplateZrm(),
+                                BalloonTemplateType.Zrs => GetBalloonTemplateZrs(),
+                                BalloonTemplateType.Zdr => GetBalloonTemplateZdr(),
+                                _ => GetBalloonTemplateZrm()
                             }
                         }
                     };
@@ -823,7 +823,7 @@ namespace MappingTools.Services
         /// This is the Zrm balloon HTML. Each $[Name] is replaced from the placemark's Data of the
         /// same name. The Humidity row appends its own "%" sign.
         /// </summary>
-        private static string GetBallonTemplateZrm()
+        private static string GetBalloonTemplateZrm()
         {
             return @"<div style='min-height: 200px;'><h2>$[BalloonTitle]</h2>
                                       <table style='min-width: 200px;margin-bottom: 50px;'>
@@ -846,7 +846,7 @@ namespace MappingTools.Services
         /// This is the Zrs balloon HTML. It shares the reading, date and weather rows with Zrm, but
         /// ends with Color, Type and Serial.
         /// </summary>
-        private static string GetBallonTemplateZrs()
+        private static string GetBalloonTemplateZrs()
         {
             return @"<div style='min-height: 200px;'><h2>$[BalloonTitle]</h2>
                                       <table style='min-width: 200px;margin-bottom: 50px;'>
@@ -866,7 +866,7 @@ namespace MappingTools.Services
         /// This is the Zdr balloon HTML. It uses RL fields instead of GeoName and GeoValue, and
         /// expects Speed, Reference and Marker data.
         /// </summary>
-        private static string GetBallonTemplateZdr()
+        private static string GetBalloonTemplateZdr()
         {
             return @"<div style='min-height: 200px;'>
                                       <h2>$[BalloonTitle]</h2>
@@ -1150,7 +1150,7 @@ namespace MappingTools.Services
                 var distanceUnit = (DistanceUnit)_settingsService.Get("DistanceUnit", (int)DistanceUnit.Meter);
 
                 var measurements = _measurementService.GetMeasurementsZdr(distanceUnit);
-                var headers = _measurementService.GetMeasurementHeaderZdr();
+                var header = _measurementService.GetMeasurementHeaderZdr();
 
 
                 var internalFileName = Path.GetFileName(fileName);
@@ -1188,7 +1188,7 @@ namespace MappingTools.Services
 
                 var kml = new Kml();
                 // The document is named "ZDR Export" when the header or its name is missing.
-                var kmlDocument = new Document { Name = headers?.Name ?? "ZDR Export" };
+                var kmlDocument = new Document { Name = header?.Name ?? "ZDR Export" };
                 kml.Feature = kmlDocument;
 
                 // Process logo/watermark if provided

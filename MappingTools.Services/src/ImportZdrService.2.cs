@@ -328,27 +328,27 @@ namespace MappingTools.Services
                         FileName = filename,
                     };
 
-                    // GPS columns follow the marker column: +5 start lat, +6 start long, +7 end
-                    // lat, +8 end long.
-                    var endLong = double.Parse(dataPointLiteral[markerIndex + 8], numberFormatInfo);
-                    var endLat = double.Parse(dataPointLiteral[markerIndex + 7], numberFormatInfo);
-                    var startLong = double.Parse(dataPointLiteral[markerIndex + 6], numberFormatInfo);
-                    var startLat = double.Parse(dataPointLiteral[markerIndex + 5], numberFormatInfo);
+                    // GPS columns follow the marker column: +5 start long, +6 start lat, +7 end
+                    // long, +8 end lat.
+                    var endLat = double.Parse(dataPointLiteral[markerIndex + 8], numberFormatInfo);
+                    var endLong = double.Parse(dataPointLiteral[markerIndex + 7], numberFormatInfo);
+                    var startLat = double.Parse(dataPointLiteral[markerIndex + 6], numberFormatInfo);
+                    var startLong = double.Parse(dataPointLiteral[markerIndex + 5], numberFormatInfo);
 
                     // Only a pair where both values are 0 means no fix. A single 0 coordinate is
                     // kept and filled later by InterpolatePartialLatLng.
-                    if (endLong != 0 || endLat != 0)
+                    if (endLat != 0 || endLong != 0)
                     {
-                        dataPoint.EndPosition = new LatLng(endLong, endLat);
+                        dataPoint.EndPosition = new LatLng(endLat, endLong);
                     }
                     else
                     {
                         dataPoint.EndPosition = null;
                     }
 
-                    if (startLong != 0 || startLat != 0)
+                    if (startLat != 0 || startLong != 0)
                     {
-                        dataPoint.StartPosition = new LatLng(startLong, startLat);
+                        dataPoint.StartPosition = new LatLng(startLat, startLong);
                     }
                     else
                     {
@@ -432,10 +432,10 @@ namespace MappingTools.Services
                     // 13.8888888888889 after rounding to 13 places.
                     dataPoint.Speed = Math.Round(double.Parse(dataPointLiteral[markerIndex + 3], numberFormatInfo) / 3.6, 13);
 
-                    var referencesSting = dataPointLiteral[markerIndex + 4].ToString().Trim();
-                    if (referencesSting.Length > 0)
+                    var referencesString = dataPointLiteral[markerIndex + 4].ToString().Trim();
+                    if (referencesString.Length > 0)
                     {
-                        foreach (var referenceString in referencesSting.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                        foreach (var referenceString in referencesString.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                         {
                             var opts = referenceString.Trim().Split(new char[] { '_' });
                             dataPoint.References.Add(new Reference(double.Parse(opts[0], numberFormatInfo) * 1000, opts[1]));

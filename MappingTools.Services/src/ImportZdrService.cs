@@ -59,13 +59,13 @@ namespace MappingTools.Services
                     _logger.LogDebug("Reading ZDR file lines with ISO-8859-1 encoding");
                     // ISO-8859-1 is built into .NET and maps every byte to a character, so reading
                     // never fails on encoding.
-                    string[] data_strarray = await File.ReadAllLinesAsync(filename, Encoding.GetEncoding("iso-8859-1"));
+                    string[] dataLines = await File.ReadAllLinesAsync(filename, Encoding.GetEncoding("iso-8859-1"));
                     // Rows before HeaderLineIndex hold metadata. At least one data row must exist,
                     // which the separator detection below also relies on.
-                    if (data_strarray.Length <= FirstDataLineIndex)
+                    if (dataLines.Length <= FirstDataLineIndex)
                     {
                         _logger.LogError("ZDR file does not contain any data rows. FileName: {FileName}, LineCount: {LineCount}",
-                            filename, data_strarray.Length);
+                            filename, dataLines.Length);
                         result.Success = false;
                         result.ErrorMessage = "Die Datei enthält keine Datenzeilen.";
                         return result;
@@ -85,19 +85,19 @@ namespace MappingTools.Services
                         // Detection looks only at the first column of the first data row, checking
                         // '.' before ','. A value with neither, e.g. "12", throws and ends the
                         // import with that message.
-                        if (data_strarray[FirstDataLineIndex].Split('\t')[0].IndexOf('.') != -1)
+                        if (dataLines[FirstDataLineIndex].Split('\t')[0].IndexOf('.') != -1)
                             numberFormatInfo.NumberDecimalSeparator = ".";
-                        else if (data_strarray[FirstDataLineIndex].Split('\t')[0].IndexOf(',') != -1)
+                        else if (dataLines[FirstDataLineIndex].Split('\t')[0].IndexOf(',') != -1)
                             numberFormatInfo.NumberDecimalSeparator = ",";
                         else
                             throw new Exception("Couldn't recognize the decimal seperators");
                     }
 
-                    ParseDeviceInfo(GetMetaValue(data_strarray, 0), metaData, filename);
-                    metaData.Name = GetMetaValue(data_strarray, 2);
+                    ParseDeviceInfo(GetMetaValue(dataLines, 0), metaData, filename);
+                    metaData.Name = GetMetaValue(dataLines, 2);
                     CultureInfo? cultureInfo = null;
                     DateTime dateTimeBuffer;
-                    string dateString = GetMetaValue(data_strarray, 1);
+                    string dateString = GetMetaValue(dataLines, 1);
                     // The current culture is tried first with default styles, then every culture
                     // the runtime lists, in that order. The first culture that parses wins, and
                     // dateTimeBuffer keeps its result. Exceptions from single cultures are ignored
@@ -130,17 +130,17 @@ namespace MappingTools.Services
 
                     // This runs after the metadata culture is known, because it starts its
                     // candidates from it.
-                    var dataCultureInfo = ResolveDataCulture(data_strarray, cultureInfo, filename);
+                    var dataCultureInfo = ResolveDataCulture(dataLines, cultureInfo, filename);
 
                     metaData.Date = dateTimeBuffer;
                     metaData.DeviceType = DeviceType.Zdr6020;
-                    metaData.Region = GetMetaValue(data_strarray, 3);
-                    metaData.Street = GetMetaValue(data_strarray, 4);
+                    metaData.Region = GetMetaValue(dataLines, 3);
+                    metaData.Street = GetMetaValue(dataLines, 4);
                     // Direction is true only when the trimmed value is exactly "0". Empty or any
                     // other text gives false.
-                    metaData.Direction = GetMetaValue(data_strarray, 5).Trim().Equals("0");
-                    metaData.Line = GetMetaValue(data_strarray, 6);
-                    string positionOffset = GetMetaValue(data_strarray, 7);
+                    metaData.Direction = GetMetaValue(dataLines, 5).Trim().Equals("0");
+                    metaData.Line = GetMetaValue(dataLines, 6);
+                    string positionOffset = GetMetaValue(dataLines, 7);
                     if (!TryParseDouble(positionOffset, numberFormatInfo, out double positionOffsetD))
                     {
                         _logger.LogError("Invalid start position in ZDR metadata. FileName: {FileName}, Value: {Value}",
@@ -154,7 +154,7 @@ namespace MappingTools.Services
                     // Int32 throw OverflowException, which the outer catch turns into the error
                     // message.
                     metaData.PositionOffset = Convert.ToInt32(positionOffsetD * 1000d);
-                    string interval = GetMetaValue(data_strarray, 8);
+                    string interval = GetMetaValue(dataLines, 8);
                     if (!TryParseDouble(interval, numberFormatInfo, out double intervalD))
                     {
                         _logger.LogError("Invalid interval in ZDR metadata. FileName: {FileName}, Value: {Value}",
@@ -165,18 +165,18 @@ namespace MappingTools.Services
                     }
 
                     metaData.Interval = Convert.ToInt32(intervalD * 1000d);
-                    metaData.Side = GetMetaValue(data_strarray, 9);
-                    metaData.Comment = GetMetaValue(data_strarray, 11);
-                    metaData.Driver = GetMetaValue(data_strarray, 12);
-                    metaData.OrderDate = GetMetaValue(data_strarray, 15);
-                    metaData.ClientName = GetMetaValue(data_strarray, 13);
-                    metaData.OrderID = GetMetaValue(data_strarray, 14);
-                    metaData.MarkingPreSettings = GetMetaValue(data_strarray, 16);
+                    metaData.Side = GetMetaValue(dataLines, 9);
+                    metaData.Comment = GetMetaValue(dataLines, 11);
+                    metaData.Driver = GetMetaValue(dataLines, 12);
+                    metaData.OrderDate = GetMetaValue(dataLines, 15);
+                    metaData.ClientName = GetMetaValue(dataLines, 13);
+                    metaData.OrderID = GetMetaValue(dataLines, 14);
+                    metaData.MarkingPreSettings = GetMetaValue(dataLines, 16);
 
                     // Datalayout mit Hilfe der Kopfzeile erkennen (robust gegen lokalisierte Kopfzeilen
                     // wie z.B. das USA-Layout, in dem der Marker-Block statt "Marker" eine abweichend
                     // benannte Spalte besitzt)
-                    var headerArray = data_strarray[HeaderLineIndex].Split('\t');
+                    var headerArray = dataLines[HeaderLineIndex].Split('\t');
                     var rlIndices = new List<int>();
                     for (int i = 0; i < headerArray.Length; i++)
                     {
@@ -187,7 +187,7 @@ namespace MappingTools.Services
                     if (rlIndices.Count == 0)
                     {
                         _logger.LogError("ZDR header does not contain an RL column. FileName: {FileName}, Header: {Header}",
-                            filename, data_strarray[HeaderLineIndex]);
+                            filename, dataLines[HeaderLineIndex]);
                         result.Success = false;
                         result.ErrorMessage = "Unbekanntes Dateiformat: In der Kopfzeile wurde keine RL-Spalte gefunden.";
                         return result;
@@ -200,10 +200,10 @@ namespace MappingTools.Services
                     int rlStartIndex = rlIndices[0];
 
                     int laneWidth, markerIndex;
-                    if (!TryResolveLayout(data_strarray, headerArray, rlIndices, numberFormatInfo, out laneWidth, out markerIndex))
+                    if (!TryResolveLayout(dataLines, headerArray, rlIndices, numberFormatInfo, out laneWidth, out markerIndex))
                     {
                         _logger.LogError("ZDR column layout could not be determined. FileName: {FileName}, RlColumns: {RlColumns}, Header: {Header}",
-                            filename, string.Join(",", rlIndices), data_strarray[HeaderLineIndex]);
+                            filename, string.Join(",", rlIndices), dataLines[HeaderLineIndex]);
                         result.Success = false;
                         result.ErrorMessage = "Unbekanntes Dateiformat: Die Spaltenstruktur der Datei konnte nicht erkannt werden.";
                         return result;
@@ -222,7 +222,7 @@ namespace MappingTools.Services
                     _logger.LogDebug("ZDR column layout resolved. RlColumns: {CountRl}, LaneWidth: {LaneWidth}, MarkerIndex: {MarkerIndex}, HasDc: {HasDc}",
                         lineCount, laneWidth, markerIndex, hasDcColumn);
 
-                    var datalinePoints = GetDataPoints(filename, rlStartIndex, markerIndex, hasDcColumn, data_strarray, numberFormatInfo, dataCultureInfo);
+                    var datalinePoints = GetDataPoints(filename, rlStartIndex, markerIndex, hasDcColumn, dataLines, numberFormatInfo, dataCultureInfo);
                     _logger.LogDebug("Processed Line 1 data points. Count: {Count}", datalinePoints.Count);
 
                     // Empty defaults keep the single-line path and the all-empty check below
@@ -231,17 +231,17 @@ namespace MappingTools.Services
                     var datalinePoints3 = new List<DataPointZdr6020>();
                     if (!singleLine)
                     {
-                        datalinePoints2 = GetDataPoints(filename, rlStartIndex + laneWidth, markerIndex, hasDcColumn, data_strarray, numberFormatInfo, dataCultureInfo);
+                        datalinePoints2 = GetDataPoints(filename, rlStartIndex + laneWidth, markerIndex, hasDcColumn, dataLines, numberFormatInfo, dataCultureInfo);
                         _logger.LogDebug("Processed Line 2 data points. Count: {Count}", datalinePoints2.Count);
 
-                        datalinePoints3 = GetDataPoints(filename, rlStartIndex + laneWidth * 2, markerIndex, hasDcColumn, data_strarray, numberFormatInfo, dataCultureInfo);
+                        datalinePoints3 = GetDataPoints(filename, rlStartIndex + laneWidth * 2, markerIndex, hasDcColumn, dataLines, numberFormatInfo, dataCultureInfo);
                         _logger.LogDebug("Processed Line 3 data points. Count: {Count}", datalinePoints3.Count);
                     }
 
                     if (datalinePoints.Count == 0 && datalinePoints2.Count == 0 && datalinePoints3.Count == 0)
                     {
                         _logger.LogError("ZDR import did not produce any data points. FileName: {FileName}, DataRows: {DataRows}",
-                            filename, data_strarray.Length - FirstDataLineIndex);
+                            filename, dataLines.Length - FirstDataLineIndex);
                         result.Success = false;
                         result.ErrorMessage = "Aus der Datei konnten keine Messpunkte gelesen werden.";
                         return result;
@@ -404,10 +404,9 @@ namespace MappingTools.Services
                     // Rounded as the metadata start position is: 16.150 becomes 16150, where a cast
                     // would truncate 16149.999... to 16149.
                     datapoint.Position = Convert.ToInt32(double.Parse(splitDataline[0], numberFormatInfo) * 1000);
-                    var tempCultureInfo = dataCulture;
                     // A date that doesn't parse throws, which drops the row through the catch
                     // below.
-                    if (!DateTime.TryParse(splitDataline[1], tempCultureInfo, DateTimeStyles.NoCurrentDateDefault, out DateTime datapointDatetime))
+                    if (!DateTime.TryParse(splitDataline[1], dataCulture, DateTimeStyles.NoCurrentDateDefault, out DateTime datapointDatetime))
                         throw new Exception("Couldn't recognize the date/time format!");
                     datapoint.Date = datapointDatetime;
 
@@ -441,7 +440,7 @@ namespace MappingTools.Services
                             }
                         }
                     }
-                    var markerText = splitDataline[markerIndex].ToString().Trim();
+                    var markerText = splitDataline[markerIndex].Trim();
                     if (markerText.Length > 0)
                     {
                         // Markers are ';'-separated "position_label" entries, with the position
@@ -461,7 +460,7 @@ namespace MappingTools.Services
                     // Dividing by 3.6 turns km/h into m/s, rounded to 13 decimals: 36 gives 10, 50
                     // gives 13.8888888888889.
                     datapoint.Speed = double.Round((double.Parse(splitDataline[markerIndex + 3], numberFormatInfo) / 3.6), 13);
-                    var referenceText = splitDataline[markerIndex + 4].ToString().Trim();
+                    var referenceText = splitDataline[markerIndex + 4].Trim();
                     if (referenceText.Length > 0)
                     {
                         var references = referenceText.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1076,20 +1075,20 @@ namespace MappingTools.Services
         {
             try
             {
-                var xdoc = new XElement("ZMDF",
+                var root = new XElement("ZMDF",
                     new XAttribute("version", "2.0"),
                     GetMeasurementRunXElement(meta, dataPoints));
 
-                var xDeclarationAndXdoc = new XDocument(
+                var document = new XDocument(
                     new XDeclaration("1.0", "UTF-8", "yes"),
-                    xdoc);
+                    root);
 
                 if (File.Exists(fileName))
                 {
                     File.Delete(fileName);
                 }
 
-                xDeclarationAndXdoc.Save(fileName);
+                document.Save(fileName);
                 return true;
             }
             catch (Exception ex)
@@ -1106,14 +1105,14 @@ namespace MappingTools.Services
         /// </summary>
         private static string ExtractPathFromExcelHyperlink(string link)
         {
-            string res = String.Empty;
+            string path = String.Empty;
             int startIndex = link.IndexOf('"');
             int endIndex = link.Substring(startIndex + 1).IndexOf('"');
             if (endIndex >= 0)
             {
-                res = link.Substring(startIndex + 1, endIndex).Replace("/", @"\");
+                path = link.Substring(startIndex + 1, endIndex).Replace("/", @"\");
             }
-            return res;
+            return path;
         }
     }
 }

@@ -71,8 +71,8 @@ namespace MappingTools.Services
                         }
 
                         // Implements this for duplicate add prevention: https://stackoverflow.com/a/68412990
-                        Language? nonDuplicate = _languages.FirstOrDefault(c => c.Iso2 == language.Iso2);
-                        if (nonDuplicate == null)
+                        Language? existing = _languages.FirstOrDefault(c => c.Iso2 == language.Iso2);
+                        if (existing == null)
                         {
                             _languages.Add(language);
                         }

@@ -127,9 +127,9 @@ public class ExcelExportSettings : ObservableObject
             var fieldAbove = SelectedFields.FirstOrDefault(c => c.Order == field.Order - 1);
             if (fieldAbove != null)
             {
-                var temp = field.Order - 1;
-                field.Order = temp;
-                fieldAbove.Order = temp + 1;
+                var newOrder = field.Order - 1;
+                field.Order = newOrder;
+                fieldAbove.Order = newOrder + 1;
                 ReorderSelectedFields();
             }
         }
@@ -147,9 +147,9 @@ public class ExcelExportSettings : ObservableObject
             var fieldBelow = SelectedFields.FirstOrDefault(c => c.Order == field.Order + 1);
             if (fieldBelow != null)
             {
-                var temp = field.Order + 1;
-                field.Order = temp;
-                fieldBelow.Order = temp - 1;
+                var newOrder = field.Order + 1;
+                field.Order = newOrder;
+                fieldBelow.Order = newOrder - 1;
                 ReorderSelectedFields();
             }
         }

@@ -143,19 +143,18 @@ public class Profile : ObservableObject
         // Orders are renumbered 0..n-1 so the Order+1 lookups in SetRanges and the limit checks
         // still find neighbours.
         var count = 0;
-        foreach (var ch in Rules.OrderBy(c => c.Order))
+        foreach (var rule in Rules.OrderBy(c => c.Order))
         {
-            ch.Order = count;
+            rule.Order = count;
             count++;
         }
 
         count = 0;
-        foreach (var ch in Rules.OrderBy(c => c.Order))
+        foreach (var rule in Rules.OrderBy(c => c.Order))
         {
-            ch.IsMin = count == 0;
-            var next = Rules.FirstOrDefault(x => x.Order == ch.Order + 1);
-            var isMax = next == null;
-            ch.IsMax = isMax;
+            rule.IsMin = count == 0;
+            var next = Rules.FirstOrDefault(x => x.Order == rule.Order + 1);
+            rule.IsMax = next == null;
 
             count++;
         }
@@ -179,12 +178,11 @@ public class Profile : ObservableObject
         item.SetParent(profile);
         Rules.Add(item);
 
-        foreach (var ch in Rules.OrderBy(c => c.Order))
+        foreach (var rule in Rules.OrderBy(c => c.Order))
         {
-            ch.IsMin = ch.Order == 0;
-            var next = Rules.FirstOrDefault(x => x.Order == ch.Order + 1);
-            var isMax = next == null;
-            ch.IsMax = isMax;
+            rule.IsMin = rule.Order == 0;
+            var next = Rules.FirstOrDefault(x => x.Order == rule.Order + 1);
+            rule.IsMax = next == null;
         }
 
         SetRanges();
@@ -217,20 +215,20 @@ public class Profile : ObservableObject
 
         foreach (var rule in Rules)
         {
-            var or = _original.Rules.FirstOrDefault(x => x.Order == rule.Order);
-            if (or == null)
+            var originalRule = _original.Rules.FirstOrDefault(x => x.Order == rule.Order);
+            if (originalRule == null)
             {
                 HasChanges = true;
                 return;
             }
 
-            if (rule.LowerValue != or.LowerValue)
+            if (rule.LowerValue != originalRule.LowerValue)
             {
                 HasChanges = true;
                 return;
             }
 
-            if (rule.BackgroundColor != or.BackgroundColor)
+            if (rule.BackgroundColor != originalRule.BackgroundColor)
             {
                 HasChanges = true;
                 return;
@@ -280,16 +278,16 @@ public class Profile : ObservableObject
         var bgColor = ColorTranslator.FromHtml(rule.BackgroundColor);
         // Integer division: this is 1 only when alpha is 255, otherwise 0.
         var bgColorAlpha = bgColor.A / 255;
-        double d = 0;
+        double luminance = 0;
 
         if (!darkMode)
-            d = bgColor.R * 0.299 + bgColor.G * 0.587 + bgColor.B * 0.114 + (1 - bgColorAlpha) * 255;
+            luminance = bgColor.R * 0.299 + bgColor.G * 0.587 + bgColor.B * 0.114 + (1 - bgColorAlpha) * 255;
         else
-            d = bgColor.R * 0.299 + bgColor.G * 0.587 + bgColor.B * 0.114 - (1 - bgColorAlpha) * 255;
+            luminance = bgColor.R * 0.299 + bgColor.G * 0.587 + bgColor.B * 0.114 - (1 - bgColorAlpha) * 255;
 
         // Dark text above luminance 186, light text at or below; e.g. pure yellow gives 225.9 and
         // gets black text.
-        if (!(d > 186)) return "#ffffff";
+        if (!(luminance > 186)) return "#ffffff";
         return "#000000";
     }
 
@@ -364,7 +362,6 @@ public class Profile : ObservableObject
     {
         var r = new Random();
         // Six hex digits with no alpha, e.g. 0xFF8800 gives #FF8800.
-        var color = $"#{r.Next(0x1000000):X6}";
-        return color;
+        return $"#{r.Next(0x1000000):X6}";
     }
 }

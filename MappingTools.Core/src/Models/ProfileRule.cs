@@ -150,10 +150,10 @@ public class ProfileRule : ObservableObject
         if (color.StartsWith("#00")) color = isDarkMode ? "#FF000000" : "#FFFFFFFF";
         // The substrings are taken from #AARRGGBB and written out in the order shown in the
         // return.
-        var b = color[1..3];
-        var g = color[7..9];
-        var r = color[5..7];
-        var a = color[3..5];
-        return $"#{b}{g}{r}{a}";
+        var alpha = color[1..3];
+        var red = color[3..5];
+        var green = color[5..7];
+        var blue = color[7..9];
+        return $"#{alpha}{blue}{green}{red}";
     }
 }

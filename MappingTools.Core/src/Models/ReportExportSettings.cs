@@ -145,9 +145,9 @@ public class ReportExportSettings : ObservableObject
     private void ReorderAvailableFields()
     {
         var order = 1;
-        foreach (var ch in AvailableFields.OrderBy(c => c.Name))
+        foreach (var field in AvailableFields.OrderBy(c => c.Name))
         {
-            ch.Order = order;
+            field.Order = order;
             order += 1;
         }
     }
@@ -155,9 +155,9 @@ public class ReportExportSettings : ObservableObject
     private void ReorderSelectedFields()
     {
         var order = 1;
-        foreach (var ch in SelectedFields.OrderBy(c => c.Order))
+        foreach (var field in SelectedFields.OrderBy(c => c.Order))
         {
-            ch.Order = order;
+            field.Order = order;
             order += 1;
         }
     }
