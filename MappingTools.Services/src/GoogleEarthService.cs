@@ -671,10 +671,10 @@ namespace MappingTools.Services
                         {
                             Text = templateType switch
                             {
-                                BalloonTemplateType.Zrm => GetBallonTemplateZrm(),
-                                BalloonTemplateType.Zrs => GetBallonTemplateZrs(),
-                                BalloonTemplateType.Zdr => GetBallonTemplateZdr(),
-                                _ => GetBallonTemplateZrm()
+                                BalloonTemplateType.Zrm => GetBalloonTemplateZrm(),
+                                BalloonTemplateType.Zrs => GetBalloonTemplateZrs(),
+                                BalloonTemplateType.Zdr => GetBalloonTemplateZdr(),
+                                _ => GetBalloonTemplateZrm()
                             }
                         }
                     };
@@ -701,10 +701,10 @@ namespace MappingTools.Services
                         {
                             Text = templateType switch
                             {
-                                BalloonTemplateType.Zrm => GetBallonTemplateZrm(),
-                                BalloonTemplateType.Zrs => GetBallonTemplateZrs(),
-                                BalloonTemplateType.Zdr => GetBallonTemplateZdr(),
-                                _ => GetBallonTemplateZrm()
+                                BalloonTemplateType.Zrm => GetBalloonTemplateZrm(),
+                                BalloonTemplateType.Zrs => GetBalloonTemplateZrs(),
+                                BalloonTemplateType.Zdr => GetBalloonTemplateZdr(),
+                                _ => GetBalloonTemplateZrm()
                             }
                         }
                     };
@@ -729,7 +729,7 @@ namespace MappingTools.Services
         /// Each $[name] is replaced with the placemark's Data value of that name. Humidity gets its
         /// % sign here. Temperature gets no unit sign, so the same row serves both units.
         /// </summary>
-        private static string GetBallonTemplateZrm()
+        private static string GetBalloonTemplateZrm()
         {
             return @"<div style='min-height: 200px;'><h2>$[BalloonTitle]</h2>
                                       <table style='min-width: 200px;margin-bottom: 50px;'>
@@ -749,7 +749,7 @@ namespace MappingTools.Services
                                       $[Images]</div>";
         }
 
-        private static string GetBallonTemplateZrs()
+        private static string GetBalloonTemplateZrs()
         {
             return @"<div style='min-height: 200px;'><h2>$[BalloonTitle]</h2>
                                       <table style='min-width: 200px;margin-bottom: 50px;'>
@@ -769,7 +769,7 @@ namespace MappingTools.Services
         /// <summary>
         /// Uses the RL Data names set by the ZDR export rather than the GeoName/GeoValue set.
         /// </summary>
-        private static string GetBallonTemplateZdr()
+        private static string GetBalloonTemplateZdr()
         {
             return @"<div style='min-height: 200px;'>
                                       <h2>$[BalloonTitle]</h2>
