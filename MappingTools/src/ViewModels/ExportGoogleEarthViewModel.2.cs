@@ -161,8 +161,9 @@ public partial class ExportGoogleEarthViewModel : BaseViewModel
                     WeakReferenceMessenger.Default.Send<CloseExportGoogleEarthMessage>();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WeakReferenceMessenger.Default.Send(new AlertMessage(Text.Err_Title, ex.Message));
             }
             finally
             {
