@@ -249,11 +249,12 @@ namespace MappingTools.Services
 
                     // The whole path is lowercased before ".xls" is replaced, e.g.
                     // "D:\Runs\A1.XLS" gives "d:\runs\a1_L1.zmdf".
-                    // A name without ".xls" has its extension replaced instead, so the source is never
-                    // overwritten.
-                    string outputFileName = filename.ToLowerInvariant().Contains(".xls")
-                        ? filename.ToLowerInvariant().Replace(".xls", "_L1.zmdf")
-                        : Path.ChangeExtension(filename.ToLowerInvariant(), null) + "_L1.zmdf";
+                    // A name without ".xls" gets ".xls" in place of its extension first, so the source is
+                    // never overwritten.
+                    string xlsFileName = filename.ToLowerInvariant().Contains(".xls")
+                        ? filename.ToLowerInvariant()
+                        : Path.ChangeExtension(filename.ToLowerInvariant(), null) + ".xls";
+                    string outputFileName = xlsFileName.Replace(".xls", "_L1.zmdf");
                     bool saveResult = Save(outputFileName, metaData, datalinePoints);
                     
                     result.Lines.Add(new ImportZdrLine
@@ -277,9 +278,7 @@ namespace MappingTools.Services
                     {
                         if (datalinePoints2.Any())
                         {
-                            string outputFileName2 = filename.ToLowerInvariant().Contains(".xls")
-                                ? filename.ToLowerInvariant().Replace(".xls", "_L2.zmdf")
-                                : Path.ChangeExtension(filename.ToLowerInvariant(), null) + "_L2.zmdf";
+                            string outputFileName2 = xlsFileName.Replace(".xls", "_L2.zmdf");
                             bool saveResult2 = Save(outputFileName2, metaData, datalinePoints2);
                             
                             result.Lines.Add(new ImportZdrLine
@@ -302,9 +301,7 @@ namespace MappingTools.Services
 
                         if (datalinePoints3.Any())
                         {
-                            string outputFileName3 = filename.ToLowerInvariant().Contains(".xls")
-                                ? filename.ToLowerInvariant().Replace(".xls", "_L3.zmdf")
-                                : Path.ChangeExtension(filename.ToLowerInvariant(), null) + "_L3.zmdf";
+                            string outputFileName3 = xlsFileName.Replace(".xls", "_L3.zmdf");
                             bool saveResult3 = Save(outputFileName3, metaData, datalinePoints3);
                             
                             result.Lines.Add(new ImportZdrLine
