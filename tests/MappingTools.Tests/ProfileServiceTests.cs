@@ -41,6 +41,29 @@ public class ProfileServiceTests : IDisposable
     }
 
     [Fact]
+    public void ATypedRuleStartPastANeighbourIsClampedNextToItAndAValueInNoBandGetsAFallbackStyle()
+    {
+        var profile = new Profile { Name = "Bands" };
+        for (int i = 0; i < 3; i++)
+        {
+            profile.AddRule(profile);
+        }
+        profile.Rules[2].LowerValue = 25;
+        profile.Rules[1].LowerValue = 10;
+
+        // Bands from 0, 10 and 25: a start typed past a neighbour's stops next to it.
+        profile.Rules[2].LowerValue = 5;
+        Assert.Equal(11, profile.Rules[2].LowerValue);
+        profile.Rules[0].LowerValue = 20;
+        Assert.Equal(9, profile.Rules[0].LowerValue);
+        Assert.Equal([(9, 10), (10, 11), (11, int.MaxValue)], profile.Rules.Select(r => (r.LowerValue, r.UpperValue)));
+
+        // Below the raised first band: 0 or less takes the first band's style, more the last's.
+        Assert.Equal("Bands_9_10", profile.GetStyle(-1));
+        Assert.Equal("Bands_11_2147483647", profile.GetStyle(5));
+    }
+
+    [Fact]
     public void SettingsAreSavedInTheUsersFolderAndReadBackInTheCallersType()
     {
         var settings = _sandbox.Get<ISettingsService>();

@@ -1,4 +1,6 @@
+using CommunityToolkit.Mvvm.Messaging;
 using MappingTools.Core.Interfaces;
+using MappingTools.Core.Messaging;
 using MappingTools.Core.Models;
 using MappingTools.Core.Options;
 using MappingTools.Properties;
@@ -14,7 +16,11 @@ public class SettingsViewModelTests : IDisposable
 {
     private readonly Sandbox _sandbox = new();
 
-    public void Dispose() => _sandbox.Dispose();
+    public void Dispose()
+    {
+        WeakReferenceMessenger.Default.UnregisterAll(this);
+        _sandbox.Dispose();
+    }
 
     /// <summary>
     /// The settings window's view model, as App.xaml.cs joins it and the window initializes it.
@@ -50,5 +56,27 @@ public class SettingsViewModelTests : IDisposable
         Assert.Equal(0.25, reopened.OpenStreetMapOpacity2);
         Assert.False(reopened.ColumnsZrm.Zrm_Serial);
         Assert.True(reopened.ColumnsZrm.Zrm_DateTime);
+    }
+
+    [Fact]
+    public async Task DeletingTheProfileTheZdrSlotHoldsMovesTheSlotToAnotherProfile()
+    {
+        await _sandbox.Get<IOpenDatabaseService>().GetAsync();
+        var profileService = _sandbox.Get<IProfileService>();
+        var settings = _sandbox.Get<ISettingsService>();
+        var custom = profileService.Create("Custom");
+        Assert.True(await profileService.SaveAsync([profileService.GetDefault(), custom]));
+        settings.SetAndSave("Profile_Zdr", custom.Id);
+        WeakReferenceMessenger.Default.Register<DeleteProfileMessage>(this, (_, m) => m.Reply(true));
+
+        // The profiles window's view model, as App.xaml.cs joins it and the window loads it.
+        var profiles = new ProfilesViewModel(profileService, settings);
+        await profiles.InitializeAsync(this);
+        await profiles.InitAsync();
+        profiles.SelectedProfile = profiles.Profiles.Single(p => p.Id == custom.Id);
+        await profiles.DeleteProfile();
+
+        Assert.Equal([profileService.GetDefault().Id], profiles.Profiles.Select(p => p.Id));
+        Assert.Equal(profileService.GetDefault().Id, settings.Get("Profile_Zdr", Guid.Empty));
     }
 }

@@ -101,7 +101,7 @@ public class Profile : ObservableObject
 
     /// <summary>
     /// Lowering a rule's start: the first rule is clamped at 0; others stay above the previous
-    /// rule's LowerValue, else are raised by one.
+    /// rule's LowerValue, else are set one above it.
     /// </summary>
     public int CheckLowerLimit(int value, int order)
     {
@@ -113,12 +113,12 @@ public class Profile : ObservableObject
         }
 
         if (value > previous.LowerValue) return value;
-        return value + 1;
+        return previous.LowerValue + 1;
     }
 
     /// <summary>
-    /// Raising a rule's start: it must stay below the next rule's LowerValue, else it is lowered by
-    /// one; the last rule has no ceiling.
+    /// Raising a rule's start: it must stay below the next rule's LowerValue, else it is set one
+    /// below it; the last rule has no ceiling.
     /// </summary>
     public int CheckUpperLimit(int value, int order)
     {
@@ -129,7 +129,7 @@ public class Profile : ObservableObject
         }
 
         if (value < next.LowerValue) return value;
-        return value - 1;
+        return next.LowerValue - 1;
     }
 
     public void Remove(int order)
@@ -276,8 +276,8 @@ public class Profile : ObservableObject
         }
 
         var bgColor = ColorTranslator.FromHtml(rule.BackgroundColor);
-        // Integer division: this is 1 only when alpha is 255, otherwise 0.
-        var bgColorAlpha = bgColor.A / 255;
+        // Alpha as a fraction from 0 (transparent) to 1 (opaque).
+        var bgColorAlpha = bgColor.A / 255.0;
         double luminance = 0;
 
         if (!darkMode)
@@ -294,7 +294,11 @@ public class Profile : ObservableObject
     public string GetStyle(double? value)
     {
         var rule = GetRule(value);
-        // Throws if no rule matches the value, since GetRule then returns null.
+        // A value in no band falls back as ProfileService.GetColorForValue* does: the first IsMin
+        // rule for 0 or below, else the first IsMax rule.
+        rule ??= value <= 0
+                ? Rules.FirstOrDefault(x => x.IsMin)
+                : Rules.FirstOrDefault(x => x.IsMax);
         return rule.GetStyleName();
     }
 

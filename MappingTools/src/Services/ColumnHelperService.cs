@@ -342,14 +342,22 @@ public class ColumnHelperService : IColumnHelperService
     }
 
     /// <summary>
-    /// Get chart X-axis title, position in km
+    /// Get chart X-axis title, position in km, m or mi
     /// </summary>
     /// <returns>Chart X-axis title with measurement unit</returns>
     public string GetChartXAxisTitle()
     {
-        // Fixed text that ignores the distance setting and is not taken from the localized
+        // The same branches as GetDistanceColumnName; the text is not taken from the localized
         // resources.
-        return "Position [km]";
+        switch (Settings.Default.DistanceUnit)
+        {
+            case (int)DistanceUnit.Kilometer:
+                return "Position [km]";
+            case (int)DistanceUnit.Meter:
+                return "Position [m]";
+            default:
+                return "Position [mi]";
+        }
     }
 
     /// <summary>

@@ -312,6 +312,7 @@ namespace MappingTools.ViewModels
 
             ChartData = dataPoints;
             RLPassValue = message.RLPassValue;
+            XAxisTitle = _columnHelperService.GetChartXAxisTitle();
             // Must follow the ChartData assignment because it reads the new collection.
             HasNoData = !ChartData.Any();
 

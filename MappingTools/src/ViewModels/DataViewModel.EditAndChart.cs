@@ -111,6 +111,7 @@ public partial class DataViewModel : BaseViewModel
         await Task.Delay(1); // Ensure async context
         var chartData = new List<ChartDataPoint>();
         var distanceUnit = (MappingTools.Core.Models.DistanceUnit)MappingTools.Properties.Settings.Default.DistanceUnit;
+        var useProfileColors = MappingTools.Properties.Settings.Default.Chart_UseProfileColors;
 
         // Get RLPass values for average calculation
         var rlPassValues = MeasurementsZdr
@@ -138,7 +139,7 @@ public partial class DataViewModel : BaseViewModel
                 RLValue = measurement.RL,
                 MeasurementPosition = (int)measurement.Position.Value,
                 IsSelected = measurement.Position == SelectedMeasurementZdr?.Position,
-                Color = null
+                Color = useProfileColors ? measurement.Color : null
             });
         }
 

@@ -382,6 +382,7 @@ namespace MappingTools.ViewModels
                     WeakReferenceMessenger.Default.Send(
                         new OpenJobHasChangesMessage(new Tuple<SelectedJob, bool>(SelectedJob, true)));
                     await GenerateMapListZdrAsync(false);
+                    await GenerateChartDataZdrAsync();
                 }
             }
         }

@@ -165,6 +165,10 @@ public partial class ProfilesViewModel : BaseViewModel
             {
                 _settingsService.SetAndSave("Profile_Zrs_2", nextProfile!.Id);
             }
+            if (_settingsService.Get("Profile_Zdr", Guid.Empty) == profile.Id)
+            {
+                _settingsService.SetAndSave("Profile_Zdr", nextProfile!.Id);
+            }
             
             // Slots are reassigned before the profile is removed and the list saved. If this order
             // is reversed, a slot can point at an id that is no longer stored.
