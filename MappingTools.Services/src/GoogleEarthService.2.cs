@@ -50,10 +50,9 @@ namespace MappingTools.Services
 
             var internalFileName = Path.GetFileName(fileName);
             var fileNameExtension = Path.GetExtension(fileName);
-            // The extension check is case-sensitive, so only a lowercase ".kmz" is renamed. For
-            // example, "site.kmz" becomes "site.kml" inside the archive, while "site.KMZ" keeps
-            // its name unchanged.
-            if (fileNameExtension == ".kmz")
+            // The extension check ignores case. For example, "site.kmz" becomes "site.kml" inside
+            // the archive, and "site.KMZ" becomes "site.kml".
+            if (fileNameExtension.Equals(".kmz", StringComparison.OrdinalIgnoreCase))
             {
                 internalFileName = internalFileName.Replace(fileNameExtension, ".kml");
             }
@@ -394,9 +393,9 @@ namespace MappingTools.Services
 
             var internalFileName = Path.GetFileName(fileName);
             var fileNameExtension = Path.GetExtension(fileName);
-            // Only a lowercase ".kmz" extension is swapped for ".kml" here. For example,
+            // A ".kmz" extension in any case is swapped for ".kml" here. For example,
             // "field.kmz" becomes "field.kml".
-            if (fileNameExtension == ".kmz")
+            if (fileNameExtension.Equals(".kmz", StringComparison.OrdinalIgnoreCase))
             {
                 internalFileName = internalFileName.Replace(fileNameExtension, ".kml");
             }
@@ -1155,9 +1154,9 @@ namespace MappingTools.Services
 
                 var internalFileName = Path.GetFileName(fileName);
                 var fileNameExtension = Path.GetExtension(fileName);
-                // Only a lowercase ".kmz" is turned into ".kml". For example, "road.kmz" becomes
+                // A ".kmz" in any case is turned into ".kml". For example, "road.KMZ" becomes
                 // "road.kml".
-                if (fileNameExtension == ".kmz")
+                if (fileNameExtension.Equals(".kmz", StringComparison.OrdinalIgnoreCase))
                 {
                     internalFileName = internalFileName.Replace(fileNameExtension, ".kml");
                 }
@@ -1292,7 +1291,14 @@ namespace MappingTools.Services
                     }
                     placemark.ExtendedData.AddData(new Data { Name = "Temperature", Value = $"<![CDATA[{temperature:N1}]]>" });
                     placemark.ExtendedData.AddData(new Data { Name = "Humidity", Value = $"<![CDATA[{measurement.Humidity.GetValueOrDefault():N1}]]>" });
-                    placemark.ExtendedData.AddData(new Data { Name = "Speed", Value = $"<![CDATA[{measurement.Speed.GetValueOrDefault():N1}]]>" });
+                    // Speed is stored in m/s and shown in the speed unit; miles are 1609 m, as for distances.
+                    var speed = (SpeedUnit)_settingsService.Get("SpeedUnit", (int)SpeedUnit.KilometerPerHour) switch
+                    {
+                        SpeedUnit.KilometerPerHour => measurement.Speed.GetValueOrDefault() * 3.6,
+                        SpeedUnit.MeterPerSecond => measurement.Speed.GetValueOrDefault(),
+                        _ => measurement.Speed.GetValueOrDefault() * 3600 / 1609
+                    };
+                    placemark.ExtendedData.AddData(new Data { Name = "Speed", Value = $"<![CDATA[{speed:N1}]]>" });
                     placemark.ExtendedData.AddData(new Data { Name = "Reference", Value = $"<![CDATA[{measurement.Reference}]]>" });
                     placemark.ExtendedData.AddData(new Data { Name = "Marker", Value = $"<![CDATA[{measurement.Marker}]]>" });
 

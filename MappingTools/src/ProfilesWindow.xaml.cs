@@ -202,7 +202,7 @@ public partial class ProfilesWindow : RadWindow
                     }
                     catch (Exception ex)
                     {
-                        // Failures are only logged, and the user sees no message.
+                        MessageBox.Show(Properties.Text.Err_Export_Failed, Properties.Text.Err_Title, MessageBoxButton.OK);
                         _logger.LogError(ex, "Error while exporting profile");
                     }
                 }

@@ -143,6 +143,27 @@ public class GoogleEarthServiceTests : IDisposable
     }
 
     [Fact]
+    public async Task ZdrExportToAnUpperCaseKmzNameHoldsAKmlDocumentWithSpeedInTheChosenUnit()
+    {
+        var zmdf = SampleData.CreateZmdf(_sandbox.File("run.zmdf"), 120);
+        zmdf.MeasurementRun.Measurements[0].Speed = 13.89;
+        using (var stream = File.Create(_sandbox.File("run.zmdf")))
+        {
+            new XmlSerializer(typeof(ZMFD)).Serialize(stream, zmdf);
+        }
+        var database = await CheckAsync(_sandbox.File("run.zmdf"));
+        _sandbox.Get<ISettingsService>().Set("SpeedUnit", SpeedUnit.KilometerPerHour);
+
+        string kmz = _sandbox.File("Survey.KMZ");
+        Assert.True(await Export.CreateKmzFileForZdrAsync(kmz, database.TempPath, false, null!, false, KmlPictureMode.Small));
+
+        using var archive = ZipFile.OpenRead(kmz);
+        var kml = XDocument.Load(archive.GetEntry("Survey.kml")!.Open());
+        var speed = kml.Descendants(K + "Data").Single(d => (string?)d.Attribute("name") == "Speed");
+        Assert.Equal("50.0", speed.Element(K + "value")!.Value);
+    }
+
+    [Fact]
     public async Task ZrmProfileThatNoLongerExistsColoursByTheDefaultProfile()
     {
         var sample = SampleData.CreateZsdf(_sandbox.File("road.zsdf"), "ZRM", 2, "Job A");

@@ -103,6 +103,7 @@ namespace MappingTools.Controls
                 }
                 catch (Exception ex)
                 {
+                    WeakReferenceMessenger.Default.Send(new AlertMessage(Properties.Text.Err_Title, Properties.Text.Err_Export_Failed));
                 }
             }
         }
