@@ -1147,6 +1147,7 @@ namespace MappingTools.Services
                 await _dataBaseProviderZdr.OpenAsync(databaseFile);
 
                 var distanceUnit = (DistanceUnit)_settingsService.Get("DistanceUnit", (int)DistanceUnit.Meter);
+                var speedUnit = (SpeedUnit)_settingsService.Get("SpeedUnit", (int)SpeedUnit.KilometerPerHour);
 
                 var measurements = _measurementService.GetMeasurementsZdr(distanceUnit);
                 var header = _measurementService.GetMeasurementHeaderZdr();
@@ -1292,7 +1293,7 @@ namespace MappingTools.Services
                     placemark.ExtendedData.AddData(new Data { Name = "Temperature", Value = $"<![CDATA[{temperature:N1}]]>" });
                     placemark.ExtendedData.AddData(new Data { Name = "Humidity", Value = $"<![CDATA[{measurement.Humidity.GetValueOrDefault():N1}]]>" });
                     // Speed is stored in m/s and shown in the speed unit; miles are 1609 m, as for distances.
-                    var speed = (SpeedUnit)_settingsService.Get("SpeedUnit", (int)SpeedUnit.KilometerPerHour) switch
+                    var speed = speedUnit switch
                     {
                         SpeedUnit.KilometerPerHour => measurement.Speed.GetValueOrDefault() * 3.6,
                         SpeedUnit.MeterPerSecond => measurement.Speed.GetValueOrDefault(),
